@@ -1,0 +1,30 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using Microsoft.VisualC;
+
+namespace ATL;
+
+[NativeCppClass]
+[Microsoft.VisualC.MiscellaneousBits(64)]
+[DebugInfoInPDB]
+[StructLayout(LayoutKind.Sequential, Size = 4)]
+internal struct NativeValue
+{
+	/// <summary>
+	/// Copies the native value from t into p through the native helper.
+	/// </summary>
+	[SpecialName]
+	public unsafe static void CopyFrom(NativeValue* p, NativeValue* t)
+	{
+		Module1.bgq(p, t);
+	}
+
+	/// <summary>
+	/// Releases the native resources held by p.
+	/// </summary>
+	[SpecialName]
+	public unsafe static void DisposeNative(NativeValue* p)
+	{
+		Module1.bgw(p);
+	}
+}

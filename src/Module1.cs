@@ -1,0 +1,1081 @@
+using b;
+using System;
+using System.Diagnostics;
+using System.Runtime;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+internal partial class Module1
+{
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsDllMainReasonSafe()
+	{
+		// uint.MaxValue means no DllMain reason was recorded. Reasons 0 and 1 are the unsafe ones,
+		// unless a vcclrit reason has been set.
+		if (__native_dllmain_reason == uint.MaxValue)
+		{
+			return true;
+		}
+		if (__native_vcclrit_reason != uint.MaxValue)
+		{
+			return true;
+		}
+		return __native_dllmain_reason != 1 && __native_dllmain_reason != 0;
+	}
+
+	internal unsafe static int KeepAliveNoOp(void* cookie)
+	{
+		GC.KeepAlive(int.MaxValue);
+		return 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool ShouldInitializeModule()
+	{
+		// The module initializes either on the first path while gx is clear, or on the second path
+		// while gz is clear and native startup has not begun.
+		return (amc() && !gx) || (amd() && !gz && __native_startup_state == __enative_startup_state.__uninitialized);
+	}
+
+	internal static void ResetExitCallbackFlag()
+	{
+		gp = 0;
+	}
+
+	internal static void ResetExitCalledFlag()
+	{
+		gf = 0;
+	}
+
+	internal static void ResetEnteredFlag()
+	{
+		gk = false;
+	}
+
+	internal static void ResetProgressState1()
+	{
+		gs = Progress.State.Uninitialized;
+	}
+
+	internal static void ResetProgressState2()
+	{
+		gn = Progress.State.Uninitialized;
+	}
+
+	internal static void ResetProgressState3()
+	{
+		gv = Progress.State.Uninitialized;
+	}
+
+	internal static void ResetProgressState4()
+	{
+		gi = Progress.State.Uninitialized;
+	}
+
+	internal unsafe static void InitializeDefaultAppDomain(LanguageSupport* p)
+	{
+		SetHandleSlotText((GCHandleSlot*)p, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		amf();
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void RegisterDomainUnload(LanguageSupport* p)
+	{
+		SetHandleSlotText((GCHandleSlot*)p, "The C++ module failed to load during registration for the unload events.\n");
+		bba(new EventHandler(DomainUnload));
+	}
+
+	internal static void InvokeAppExitCallback()
+	{
+		_app_exit_callback();
+	}
+
+	/// <summary>
+	/// This resets the entered and startup flags so that ShouldInitializeModule can report true
+	/// again. _cexit runs only when hd shows native startup was done here.
+	/// </summary>
+	internal unsafe static int NativeExitCallback(void* cookie)
+	{
+		_exit_callback();
+		gx = false;
+		if (hd)
+		{
+			_cexit();
+			__native_startup_state = __enative_startup_state.__uninitialized;
+			hd = false;
+		}
+		gz = false;
+		return 0;
+	}
+
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[PrePrepareMethod]
+	internal static void DomainUnload(object source, EventArgs arguments)
+	{
+		// gp must be set first, and the exchange on gf lets only the first unload run the exit
+		// callbacks. The handler that takes ha to zero also runs amw.
+		if (gp != 0 && Interlocked.Exchange(ref gf, 1) == 0)
+		{
+			bool flag = Interlocked.Decrement(ref ha) == 0;
+			_app_exit_callback();
+			if (flag)
+			{
+				amw();
+			}
+		}
+	}
+
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[DebuggerStepThrough]
+	internal unsafe static void Cleanup(LanguageSupport* p, Exception innerException)
+	{
+		try
+		{
+			// This balances the increment made in Initialize. Only the call that reaches zero runs
+			// amw.
+			bool flag = Interlocked.Decrement(ref ha) == 0;
+			InvokeAppExitCallback();
+			if (flag)
+			{
+				amw();
+			}
+		}
+		catch (Exception ex)
+		{
+			baz(innerException, ex);
+		}
+		catch
+		{
+			baz(innerException, null);
+		}
+	}
+
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[DebuggerStepThrough]
+	internal unsafe static void Initialize(LanguageSupport* p)
+	{
+		bool flag = false;
+		RuntimeHelpers.PrepareConstrainedRegions();
+		try
+		{
+			SetHandleSlotText((GCHandleSlot*)p, "The C++ module failed to load.\n");
+			RuntimeHelpers.PrepareConstrainedRegions();
+			// The increment sits in an empty try's finally so it cannot be cut short part way.
+			// Once it has run, flag tells the catch blocks that Cleanup must undo it.
+			try
+			{
+			}
+			finally
+			{
+				Interlocked.Increment(ref ha);
+				flag = true;
+			}
+			amt(p);
+		}
+		catch (Exception innerException)
+		{
+			if (flag)
+			{
+				Cleanup(p, innerException);
+			}
+			// The slot holds the text of the last stage reached, so the failure message names
+			// where loading stopped.
+			bax(GetHandleSlotText((GCHandleSlot*)p), innerException);
+		}
+		catch
+		{
+			if (flag)
+			{
+				Cleanup(p, null);
+			}
+			bax(GetHandleSlotText((GCHandleSlot*)p), null);
+		}
+	}
+
+	internal unsafe static LanguageSupport* CreateLanguageSupport(LanguageSupport* p)
+	{
+		AllocHandleSlot((GCHandleSlot*)p);
+		return p;
+	}
+
+	internal unsafe static void DestroyLanguageSupport(LanguageSupport* p)
+	{
+		FreeHandleSlot((GCHandleSlot*)p);
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static GCHandleSlot* AllocHandleSlot(GCHandleSlot* p)
+	{
+		// The slot keeps a GCHandle to null until SetHandleSlotText gives it a string. It must be
+		// freed with FreeHandleSlot.
+		IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
+		*(int*)p = (int)intPtr;
+		return p;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeHandleSlot(GCHandleSlot* p)
+	{
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static GCHandleSlot* SetHandleSlotText(GCHandleSlot* p, string t)
+	{
+		GCHandle gCHandle = (GCHandle)new IntPtr(*(int*)p);
+		gCHandle.Target = t;
+		return p;
+	}
+
+	internal unsafe static string GetHandleSlotText(GCHandleSlot* p)
+	{
+		return (string)((GCHandle)new IntPtr(*(int*)p)).Target;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static ValueType GetLockHandle()
+	{
+		if (hk != null)
+		{
+			IntPtr val = new IntPtr(hk);
+			return GCHandle.FromIntPtr(val);
+		}
+		return null;
+	}
+
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsLockInitialized()
+	{
+		return ank() != null;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void InitializeLock()
+	{
+		// The lock object is created once. Each call adds a reference that ReleaseLockReference
+		// must drop.
+		if (!IsLockInitialized())
+		{
+			object obj = new object();
+			hk = null;
+			anj(obj);
+			hl = 0;
+		}
+		hl++;
+	}
+
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool EnterLock()
+	{
+		bool result = false;
+		// When the lock was never set up, nothing is entered and false is returned. Callers must
+		// then skip ExitLock.
+		if (IsLockInitialized())
+		{
+			Monitor.Enter(ank());
+			result = true;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool ExitLock()
+	{
+		bool result = false;
+		if (IsLockInitialized())
+		{
+			Monitor.Exit(ank());
+			result = true;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool EnsureLock()
+	{
+		InitializeLock();
+		return IsLockInitialized();
+	}
+
+	[DebuggerStepThrough]
+	internal static void ReleaseLockReference()
+	{
+		hl--;
+		// When the last reference is released, anl runs.
+		if (hl == 0)
+		{
+			anl();
+		}
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static int _initatexit_m()
+	{
+		bool flag = true;
+		int result = 0;
+		if (EnsureLock() == flag)
+		{
+			// 128 bytes give 32 slots of 4-byte function pointers, which matches the size of 32.
+			// Begin and end start equal, which marks an empty exit list.
+			IntPtr ptr = Marshal.AllocHGlobal(128);
+			hi = (delegate*<void>*)_encode_pointer(ptr.ToPointer());
+			hj = hi;
+			hh = 32u;
+			result = 1;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static int _initatexit_app_domain()
+	{
+		bool flag = true;
+		if (EnsureLock() == flag)
+		{
+			IntPtr ptr = Marshal.AllocHGlobal(128);
+			__onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(ptr.ToPointer());
+			__onexitend_app_domain = __onexitbegin_app_domain;
+			__exit_list_size_app_domain = 32u;
+		}
+		// This returns 1 even when the lock could not be set up and no list was allocated.
+		return 1;
+	}
+
+	[DebuggerStepThrough]
+	internal static ModuleHandle GetThisModuleHandle()
+	{
+		return typeof(ThisModule).Module.ModuleHandle;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static delegate*<void*> ResolveMethodPointer(delegate*<void*> methodToken)
+	{
+		ModuleHandle moduleHandle = GetThisModuleHandle();
+		// The pointer value is treated as a metadata token of this module and resolved to its code
+		// address.
+		RuntimeMethodHandle methodHandle = moduleHandle.ResolveMethodHandle((int)methodToken);
+		return (delegate*<void*>)methodHandle.GetFunctionPointer().ToPointer();
+	}
+
+	internal unsafe static void DestroyButtonFullColour(CButtonFullColour* p)
+	{
+		bdd((CBCGPButton*)p);
+	}
+
+	internal unsafe static void DrawBorder(CButtonFullColour* p, CDC* pDC, CRect* rectClient, uint uiState)
+	{
+	}
+
+	internal unsafe static void DrawButtonContent(CButtonFullColour* p, CDC* pDC, CRect* rectClient)
+	{
+		if (bca((CBCGPButton*)p) != 0)
+		{
+			bcb(pDC, (tagRECT*)rectClient, (uint)(*(int*)((byte*)p + 1924)));
+		}
+		else
+		{
+			bcb(pDC, (tagRECT*)rectClient, (uint)(*(int*)((byte*)p + 1920)));
+		}
+	}
+
+	internal unsafe static void MoveWindow(CWnd* p, tagRECT* lpRect, int bRepaint)
+	{
+		// RECT fields are left, top, right, bottom. They are turned into a size, so {10,20,110,70}
+		// becomes width 100 and height 50.
+		int top = *(int*)((byte*)lpRect + 4);
+		int left = *(int*)lpRect;
+		aob(p, left, top, *(int*)((byte*)lpRect + 8) - left, *(int*)((byte*)lpRect + 12) - top, bRepaint);
+	}
+
+	internal unsafe static void DoDataExchange(CWnd* p, CDataExchange* pDX)
+	{
+	}
+
+	internal unsafe static void DisableControl(CWnd* p)
+	{
+		EnableWindow(*(HWND__**)((byte*)p + 32), 0);
+	}
+
+	internal unsafe static void EnableControl(CWnd* p)
+	{
+		EnableWindow(*(HWND__**)((byte*)p + 32), 1);
+	}
+
+	internal unsafe static void FreeObject(void* p)
+	{
+		delete(p);
+	}
+
+	internal unsafe static void Serialize(CObject* p, CArchive* ar)
+	{
+	}
+
+	internal unsafe static void AssertValid(CObject* p)
+	{
+	}
+
+	internal unsafe static void Dump(CObject* p, CDumpContext* dc)
+	{
+	}
+
+	internal unsafe static CRuntimeClass* GetEditExBaseClass()
+	{
+		return bgp();
+	}
+
+	internal unsafe static void DestroyEditEx(CBCGPEditEx* p)
+	{
+		bxw((CBCGPEdit*)p);
+	}
+
+	internal unsafe static void DoDataExchange(CDlg365Filters* p, CDataExchange* pDX)
+	{
+		DDX_Control(pDX, 1011, (CWnd*)((byte*)p + 6568));
+		DDX_Control(pDX, 1013, (CWnd*)((byte*)p + 6764));
+		DDX_Control(pDX, 1014, (CWnd*)((byte*)p + 6848));
+		DDX_Control(pDX, 1001, (CWnd*)((byte*)p + 7088));
+		DDX_Control(pDX, 1002, (CWnd*)((byte*)p + 9016));
+		DDX_Control(pDX, 1, (CWnd*)((byte*)p + 10944));
+		DDX_Control(pDX, 2, (CWnd*)((byte*)p + 12872));
+		DDX_Control(pDX, 1044, (CWnd*)((byte*)p + 14800));
+		DDX_Control(pDX, 1045, (CWnd*)((byte*)p + 16724));
+		DDX_Control(pDX, 1003, (CWnd*)((byte*)p + 16808));
+	}
+
+	internal unsafe static AFX_MSGMAP* GetMessageMap(CDlg365Filters* p)
+	{
+		return apd();
+	}
+
+	internal unsafe static void DestroyProgressDlgEx(CBCGPProgressDlgEx* p)
+	{
+		bwg((CBCGPProgressDlg*)p);
+	}
+
+	internal unsafe static void UpdateFirstFilterGroup(CDlg365Filters* p)
+	{
+		// Controls 1013 and 1014 are enabled only while box 1012 is checked.
+		if (SendMessageW(*(HWND__**)((byte*)bcw((CWnd*)p, 1012) + 32), 240u, 0u, 0) != 0)
+		{
+			bwy(bcw((CWnd*)p, 1013), 1);
+			bwy(bcw((CWnd*)p, 1014), 1);
+		}
+		else
+		{
+			bwy(bcw((CWnd*)p, 1013), 0);
+			bwy(bcw((CWnd*)p, 1014), 0);
+		}
+	}
+
+	internal unsafe static void UpdateSecondFilterGroup(CDlg365Filters* p)
+	{
+		// Controls 1016 to 1021 follow the check state of box 1015.
+		if (SendMessageW(*(HWND__**)((byte*)bcw((CWnd*)p, 1015) + 32), 240u, 0u, 0) != 0)
+		{
+			bwy(bcw((CWnd*)p, 1016), 1);
+			bwy(bcw((CWnd*)p, 1017), 1);
+			bwy(bcw((CWnd*)p, 1018), 1);
+			bwy(bcw((CWnd*)p, 1019), 1);
+			bwy(bcw((CWnd*)p, 1020), 1);
+			bwy(bcw((CWnd*)p, 1021), 1);
+			return;
+		}
+		bwy(bcw((CWnd*)p, 1016), 0);
+		bwy(bcw((CWnd*)p, 1017), 0);
+		bwy(bcw((CWnd*)p, 1018), 0);
+		bwy(bcw((CWnd*)p, 1019), 0);
+		bwy(bcw((CWnd*)p, 1020), 0);
+		bwy(bcw((CWnd*)p, 1021), 0);
+	}
+
+	internal unsafe static void UpdateThirdFilterGroup(CDlg365Filters* p)
+	{
+		// Control 1034 follows the check state of box 1033.
+		if (SendMessageW(*(HWND__**)((byte*)bcw((CWnd*)p, 1033) + 32), 240u, 0u, 0) != 0)
+		{
+			bwy(bcw((CWnd*)p, 1034), 1);
+		}
+		else
+		{
+			bwy(bcw((CWnd*)p, 1034), 0);
+		}
+	}
+
+	internal unsafe static void InitFiltersDialog(CDlg365Filters* p)
+	{
+		InitRegistrationDialog((CDialog*)p);
+	}
+
+	internal unsafe static void FreeBstr(ATL.CComBSTR* p)
+	{
+		SysFreeString(*(char**)p);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsLaterThan(ATL.COleDateTime* p, ATL.COleDateTime* date)
+	{
+		if (*(int*)((byte*)p + 8) == 0 && 0 == *(int*)((byte*)date + 8))
+		{
+			double num = *(double*)p;
+			double num2;
+			if (num >= 0.0)
+			{
+				num2 = num;
+			}
+			else
+			{
+				double ceiling = Math.Ceiling(num);
+				num2 = ceiling - (num - ceiling);
+			}
+			double dt = *(double*)date;
+			double num3;
+			if (dt >= 0.0)
+			{
+				num3 = dt;
+			}
+			else
+			{
+				double ceiling2 = Math.Ceiling(dt);
+				num3 = ceiling2 - (dt - ceiling2);
+			}
+			return num2 > num3;
+		}
+		return false;
+	}
+
+	internal unsafe static int GetCheck(CButton* p)
+	{
+		return SendMessageW(*(HWND__**)((byte*)p + 32), 240u, 0u, 0);
+	}
+
+	internal unsafe static int SetCurSel(CComboBox* p, int nSelect)
+	{
+		return SendMessageW(*(HWND__**)((byte*)p + 32), 334u, (uint)nSelect, 0);
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeHandleRef(GCHandleRef* p)
+	{
+		((GCHandle)new IntPtr(*(int*)p)).Free();
+		*(int*)p = 0;
+	}
+
+	internal unsafe static CCommonAsposeManager GetAsposeManager(GCHandleRef* p)
+	{
+		GCHandle handle = (GCHandle)new IntPtr(*(int*)p);
+		return (CCommonAsposeManager)handle.Target;
+	}
+
+	internal unsafe static int GetProgressBarHwnd(CBCGPProgressDlgEx* p)
+	{
+		return *(int*)((byte*)p + 2768);
+	}
+
+	internal unsafe static HWND__* GetSafeHwnd(CWnd* p)
+	{
+		// A null window returns a null handle instead of being dereferenced.
+		if (p == null)
+		{
+			return null;
+		}
+		return *(HWND__**)((byte*)p + 32);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool StringNotEquals(NativeValue* str1, char* psz2)
+	{
+		return bzf(str1, psz2) != 0;
+	}
+
+	internal unsafe static void ClearVariant(_variant_t* p)
+	{
+		VariantClear((tagVARIANT*)p);
+	}
+
+	internal unsafe static void ClearVariant(COleVariant* p)
+	{
+		VariantClear((tagVARIANT*)p);
+	}
+
+	internal unsafe static COleVariant* CreateOleVariant(COleVariant* p, char* lpszSrc)
+	{
+		*(short*)p = 0;
+		bxr(p, lpszSrc);
+		return p;
+	}
+
+	internal unsafe static _variant_t* CopyVariant(_variant_t* p, tagVARIANT* varSrc)
+	{
+		VariantInit((tagVARIANT*)p);
+		int num = VariantCopy((tagVARIANT*)p, varSrc);
+		// A failed copy raises a COM error, and the destination is left initialized but empty.
+		if (num < 0)
+		{
+			_com_issue_error(num);
+		}
+		return p;
+	}
+
+	internal unsafe static void SerializeElements(CArchive* ar, CBCGPGridRow** pElements, int nCount)
+	{
+		// A null array is allowed only with a count of zero. A zero count moves nothing in either
+		// direction.
+		if (nCount != 0 && pElements == null)
+		{
+			AfxThrowInvalidArgException();
+		}
+		uint num = (uint)nCount;
+		CBCGPGridRow** ptr = pElements;
+		uint num2;
+		CBCGPGridRow** ptr2;
+		// Bit 1 of the archive mode word marks loading, so a zero bit means storing.
+		if ((*(int*)((byte*)ar + 24) & 1) == 0)
+		{
+			num2 = (uint)nCount;
+			ptr2 = ptr;
+			if (num > 0)
+			{
+				do
+				{
+					// The chunk is capped at 536870911 elements so that the count times 4 bytes
+					// still fits in a uint. With 600000000 elements the first pass moves 536870911
+					// and the second moves 63129089.
+					uint num3 = ((num2 >= 536870911) ? 536870911u : num2);
+					WriteArchiveBytes(ar, ptr2, num3 * 4);
+					num2 -= num3;
+					ptr2 += num3;
+				}
+				while (num2 > 0);
+			}
+		}
+		else
+		{
+			num2 = (uint)nCount;
+			ptr2 = ptr;
+			if (num > 0)
+			{
+				do
+				{
+					uint num3 = ((num2 >= 536870911) ? 536870911u : num2);
+					uint num4 = num3 * 4;
+					// A short read means the archive ended early. This raises an archive exception
+					// with cause 3 instead of leaving the array partly filled.
+					if (ReadArchiveBytes(ar, ptr2, num4) != num4)
+					{
+						AfxThrowArchiveException(3, null);
+						return;
+					}
+					num2 -= num3;
+					ptr2 += num3;
+				}
+				while (num2 > 0);
+			}
+		}
+	}
+
+	internal unsafe static void SerializeElements(CArchive* ar, int* pElements, int nCount)
+	{
+		if (nCount != 0 && pElements == null)
+		{
+			AfxThrowInvalidArgException();
+		}
+		uint num = (uint)nCount;
+		int* ptr = pElements;
+		uint num2;
+		int* ptr2;
+		if ((*(int*)((byte*)ar + 24) & 1) == 0)
+		{
+			num2 = (uint)nCount;
+			ptr2 = ptr;
+			if (num > 0)
+			{
+				do
+				{
+					// The same per-chunk cap as the row-pointer overload, since int elements are
+					// also 4 bytes.
+					uint num3 = ((num2 >= 536870911) ? 536870911u : num2);
+					WriteArchiveBytes(ar, ptr2, num3 * 4);
+					num2 -= num3;
+					ptr2 += num3;
+				}
+				while (num2 > 0);
+			}
+		}
+		else
+		{
+			num2 = (uint)nCount;
+			ptr2 = ptr;
+			if (num > 0)
+			{
+				do
+				{
+					uint num3 = ((num2 >= 536870911) ? 536870911u : num2);
+					uint num4 = num3 * 4;
+					if (ReadArchiveBytes(ar, ptr2, num4) != num4)
+					{
+						AfxThrowArchiveException(3, null);
+						return;
+					}
+					num2 -= num3;
+					ptr2 += num3;
+				}
+				while (num2 > 0);
+			}
+		}
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool StringEquals(NativeValue* str1, NativeValue* str2)
+	{
+		return bzf(str1, bgv((AtlConstString*)str2)) == 0;
+	}
+
+	internal unsafe static NativeValue* GetNext(NodeList* p, __POSITION** rPosition)
+	{
+		// The caller's position moves on to the next node. The value sits 8 bytes into the node,
+		// after the link fields.
+		NodeList.CNode* ptr = *(NodeList.CNode**)rPosition;
+		*(NodeList.CNode**)rPosition = *(NodeList.CNode**)ptr;
+		return (NativeValue*)((byte*)ptr + 8);
+	}
+
+	internal unsafe static __POSITION* GetHeadPosition(NodeList* p)
+	{
+		return *(__POSITION**)((byte*)p + 4);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool StringEquals(NativeValue* str1, char* psz2)
+	{
+		return bzf(str1, psz2) == 0;
+	}
+
+	internal unsafe static void RemoveAll(NodeList* p)
+	{
+		// Each node's string is released first. The counts, head and tail are then cleared, and
+		// the block chain is freed last, because the nodes live inside those blocks.
+		for (NodeList.CNode* ptr = *(NodeList.CNode**)((byte*)p + 4); ptr != null; ptr = *(NodeList.CNode**)ptr)
+		{
+			bgw((NativeValue*)((byte*)ptr + 8));
+		}
+		*(int*)((byte*)p + 12) = 0;
+		*(int*)((byte*)p + 16) = 0;
+		*(int*)((byte*)p + 8) = 0;
+		*(int*)((byte*)p + 4) = 0;
+		FreePlex(*(CPlex**)((byte*)p + 20));
+		*(int*)((byte*)p + 20) = 0;
+	}
+
+	internal static void ThrowComError(int hr)
+	{
+		// This HRESULT is mapped to MFC's memory exception. Every other code becomes an OLE
+		// exception.
+		if (hr == -2147024882)
+		{
+			AfxThrowMemoryException();
+		}
+		AfxThrowOleException(hr);
+	}
+
+	internal unsafe static CRuntimeClass* GetAbout365BaseClass()
+	{
+		return bgp();
+	}
+
+	internal unsafe static void DoDataExchange(CDlgAbout365* p, CDataExchange* pDX)
+	{
+		DDX_Control(pDX, 1001, (CWnd*)((byte*)p + 448));
+		DDX_Control(pDX, 1002, (CWnd*)((byte*)p + 2400));
+		DDX_Control(pDX, 1003, (CWnd*)((byte*)p + 4352));
+	}
+
+	internal unsafe static AFX_MSGMAP* GetMessageMap(CDlgAbout365* p)
+	{
+		return aru();
+	}
+
+	internal unsafe static void HandleAboutEvent(CDlgAbout365* p)
+	{
+	}
+
+	internal unsafe static void CloseAboutDialog(CDlgAbout365* p)
+	{
+		DestroyRegistrationDialog((CDialog*)p);
+	}
+
+	internal unsafe static CRuntimeClass* GetEditEx1BaseClass()
+	{
+		return bgp();
+	}
+
+	internal unsafe static void DestroyEditEx1(CBCGPEditEx1* p)
+	{
+		bxw((CBCGPEdit*)p);
+	}
+
+	internal unsafe static void DestroyExplorer(CExplorer1* p)
+	{
+		bdi((CWnd*)p);
+	}
+
+	internal unsafe static void DoDataExchange(CDlgMailBoxSelection* p, CDataExchange* pDX)
+	{
+		DDX_Control(pDX, 1030, (CWnd*)((byte*)p + 456));
+		DDX_Control(pDX, 1012, (CWnd*)((byte*)p + 712));
+		DDX_Control(pDX, 1032, (CWnd*)((byte*)p + 2712));
+		DDX_Control(pDX, 1052, (CWnd*)((byte*)p + 3848));
+		DDX_Control(pDX, 1045, (CWnd*)((byte*)p + 3968));
+		DDX_Control(pDX, 1049, (CWnd*)((byte*)p + 4056));
+	}
+
+	internal unsafe static AFX_MSGMAP* GetMessageMap(CDlgMailBoxSelection* p)
+	{
+		return asn();
+	}
+
+	internal unsafe static int OnCloseRequest(CDlgMailBoxSelection* p, uint wp, int __unnamed001)
+	{
+		DestroyRegistrationDialog((CDialog*)p);
+		return 1;
+	}
+
+	internal unsafe static int PreTranslateMessage(CDlgMailBoxSelection* p, tagMSG* pMsg)
+	{
+		// wParam 27 and 13 are Escape and Enter. They are swallowed here so that neither key
+		// closes the dialog.
+		switch (*(int*)((byte*)pMsg + 8))
+		{
+		case 27:
+		case 13:
+			return 1;
+		default:
+			return PreTranslateDialogMessage((CBCGPDialog*)p, pMsg);
+		}
+	}
+
+	internal unsafe static void UpdateImapControls(CDlgMailBoxSelection* p)
+	{
+		// Every IMAP field follows the check state of this box.
+		if (SendMessageW(*(HWND__**)((byte*)p + 744), 240u, 0u, 0) != 0)
+		{
+			bwy(bcw((CWnd*)p, 1001), 1);
+			bwy(bcw((CWnd*)p, 1004), 1);
+			bwy(bcw((CWnd*)p, 1030), 1);
+			bwy(bcw((CWnd*)p, 1005), 1);
+			bwy(bcw((CWnd*)p, 1006), 1);
+			return;
+		}
+		bwy(bcw((CWnd*)p, 1001), 0);
+		bwy(bcw((CWnd*)p, 1004), 0);
+		bwy(bcw((CWnd*)p, 1030), 0);
+		bwy(bcw((CWnd*)p, 1005), 0);
+		bwy(bcw((CWnd*)p, 1006), 0);
+	}
+
+	internal unsafe static void SelectAllMailBoxes(CDlgMailBoxSelection* p)
+	{
+		int num = 0;
+		HWND__* hWnd = *(HWND__**)((byte*)p + 488);
+		// The item count is asked for again on every pass rather than kept. An empty list returns
+		// at once.
+		if (0 >= SendMessageW(hWnd, 4100u, 0u, 0))
+		{
+			return;
+		}
+		CDlgMailBoxSelection* ptr = (CDlgMailBoxSelection*)((byte*)p + 456);
+		while (true)
+		{
+			bzq((CListCtrl*)ptr, num, 1);
+			num++;
+			hWnd = *(HWND__**)((byte*)p + 488);
+			if (num >= SendMessageW(hWnd, 4100u, 0u, 0))
+			{
+				break;
+			}
+		}
+	}
+
+	internal unsafe static void DeselectAllMailBoxes(CDlgMailBoxSelection* p)
+	{
+		int num = 0;
+		HWND__* hWnd = *(HWND__**)((byte*)p + 488);
+		// The same loop as SelectAllMailBoxes, but with the check cleared on every item.
+		if (0 >= SendMessageW(hWnd, 4100u, 0u, 0))
+		{
+			return;
+		}
+		CDlgMailBoxSelection* ptr = (CDlgMailBoxSelection*)((byte*)p + 456);
+		while (true)
+		{
+			bzq((CListCtrl*)ptr, num, 0);
+			num++;
+			hWnd = *(HWND__**)((byte*)p + 488);
+			if (num >= SendMessageW(hWnd, 4100u, 0u, 0))
+			{
+				break;
+			}
+		}
+	}
+
+	internal unsafe static void UncheckImap(CDlgMailBoxSelection* p)
+	{
+		// Sending 0 clears the IMAP check box. The dependent controls are then refreshed to follow
+		// it.
+		SendMessageW(*(HWND__**)((byte*)p + 744), 241u, 0u, 0);
+		UpdateImapControls(p);
+	}
+
+	internal unsafe static void CheckImap(CDlgMailBoxSelection* p)
+	{
+		// Sending 1 sets the check box before the controls are refreshed, so they become enabled.
+		SendMessageW(*(HWND__**)((byte*)p + 744), 241u, 1u, 0);
+		UpdateImapControls(p);
+	}
+
+	internal unsafe static uint FormatMessage(uint dwFlags, void* lpSource, uint dwMessageId, uint dwLanguageId, char* lpBuffer, uint nSize, sbyte** Arguments)
+	{
+		return FormatMessageW(dwFlags, lpSource, dwMessageId, dwLanguageId, lpBuffer, nSize, Arguments);
+	}
+
+	internal unsafe static tagVARIANT* GetVariantPointer(COleVariant* p)
+	{
+		return (tagVARIANT*)p;
+	}
+
+	internal unsafe static CRuntimeClass* GetNewRegistrationUrlBaseClass()
+	{
+		return bgp();
+	}
+
+	internal unsafe static void DoDataExchange(CDlgNewRegistrationURL* p, CDataExchange* pDX)
+	{
+		DDX_Control(pDX, 1001, (CWnd*)((byte*)p + 2400));
+		DDX_Control(pDX, 1002, (CWnd*)((byte*)p + 480));
+		DDX_Control(pDX, 1, (CWnd*)((byte*)p + 4320));
+	}
+
+	internal unsafe static AFX_MSGMAP* GetMessageMap(CDlgNewRegistrationURL* p)
+	{
+		return ati();
+	}
+
+	/// <summary>
+	/// Escape and Enter are swallowed for the same reason as in the mailbox dialog.
+	/// </summary>
+	internal unsafe static int PreTranslateMessage(CDlgNewRegistrationURL* p, tagMSG* pMsg)
+	{
+		switch (*(int*)((byte*)pMsg + 8))
+		{
+		case 27:
+		case 13:
+			return 1;
+		default:
+			return PreTranslateDialogMessage((CBCGPDialog*)p, pMsg);
+		}
+	}
+
+	internal unsafe static CRuntimeClass* GetPleaseWaitBaseClass()
+	{
+		return bgp();
+	}
+
+	internal unsafe static void DoDataExchange(CDlgPleaseWaitDlg* p, CDataExchange* pDX)
+	{
+		DDX_Control(pDX, 1035, (CWnd*)((byte*)p + 448));
+	}
+
+	internal unsafe static AFX_MSGMAP* GetMessageMap(CDlgPleaseWaitDlg* p)
+	{
+		return atv();
+	}
+
+	internal unsafe static int OnInitPleaseWaitDialog(CDlgPleaseWaitDlg* p)
+	{
+		bdb((CBCGPDialog*)p);
+		// Timer 1 fires every 1000 ms and drives OnTimer.
+		SetTimer(*(HWND__**)((byte*)p + 32), 1u, 1000u, null);
+		*(int*)((byte*)p + 536) = 1;
+		return 1;
+	}
+
+	internal unsafe static int PreTranslateMessage(CDlgPleaseWaitDlg* p, tagMSG* pMsg)
+	{
+		// Escape and Enter are swallowed so the wait dialog cannot be dismissed from the keyboard.
+		switch (*(int*)((byte*)pMsg + 8))
+		{
+		case 27:
+		case 13:
+			return 1;
+		default:
+			return PreTranslateDialogMessage((CBCGPDialog*)p, pMsg);
+		}
+	}
+
+	internal unsafe static void OnTimer(CDlgPleaseWaitDlg* p, uint nIDEvent)
+	{
+		// Each tick sends message 1029 to the child held at this offset and then calls cak on the
+		// dialog.
+		SendMessageW(*(HWND__**)((byte*)p + 480), 1029u, 0u, 0);
+		cak((CWnd*)p);
+	}
+
+	internal unsafe static void AdjustLayout(CBCGPReportCtrlEX* p)
+	{
+		PrepareGridLayout((CBCGPGridCtrl*)p);
+		// Two layout modes are handled. One doubles the pair of values at 2592 and 2596. The other
+		// fixes the value at 1376 to 20 and doubles the one at 1380.
+		if (*(int*)((byte*)p + 2544) != 0)
+		{
+			*(int*)((byte*)p + 2592) <<= 1;
+			*(int*)((byte*)p + 2596) <<= 1;
+		}
+		else
+		{
+			*(int*)((byte*)p + 1376) = 20;
+			*(int*)((byte*)p + 1380) <<= 1;
+		}
+	}
+
+	internal unsafe static int GetGridFlag(CBCGPGridCtrlEX* p)
+	{
+		return 0;
+	}
+
+	internal unsafe static void AdjustLayout(CBCGPGridCtrlEX* p)
+	{
+		PrepareGridLayout((CBCGPGridCtrl*)p);
+		*(int*)((byte*)p + 960) = 0;
+		if (*(int*)((byte*)p + 2544) != 0)
+		{
+			*(int*)((byte*)p + 2592) <<= 1;
+			*(int*)((byte*)p + 2596) <<= 1;
+		}
+		else
+		{
+			*(int*)((byte*)p + 1376) = 20;
+			*(int*)((byte*)p + 1380) <<= 1;
+		}
+	}
+
+	internal unsafe static CRuntimeClass* GetGridCtrlExBaseClass()
+	{
+		return bgp();
+	}
+
+	internal unsafe static void DestroyReportCtrlEx(CBCGPReportCtrlEX* p)
+	{
+		cco((CBCGPReportCtrl*)p);
+	}
+
+	internal unsafe static void RefreshGridCtrlEx(CBCGPGridCtrlEX* p)
+	{
+		RefreshGridCtrl((CBCGPGridCtrl*)p);
+	}
+}
