@@ -9,108 +9,88 @@ using Microsoft.VisualC;
 internal partial class Module1
 {
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int PreTranslateDialogMessage(CBCGPDialog* p0, tagMSG* p1);
+	public static unsafe partial int PreTranslateDialogMessage(CBCGPDialog* p0, tagMSG* p1);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void DDX_Control(CDataExchange* p0, int p1, CWnd* p2);
+	public static unsafe partial void DDX_Control(CDataExchange* p0, int p1, CWnd* p2);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe CRuntimeClass* bgp();
+	public static unsafe partial CRuntimeClass* bgp();
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void PrepareGridLayout(CBCGPGridCtrl* p0);
+	public static unsafe partial void PrepareGridLayout(CBCGPGridCtrl* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void InitRegistrationDialog(CDialog* p0);
+	public static unsafe partial void InitRegistrationDialog(CDialog* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern void _com_issue_error(int p0);
+	public static partial void _com_issue_error(int p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void RefreshGridCtrl(CBCGPGridCtrl* p0);
+	public static unsafe partial void RefreshGridCtrl(CBCGPGridCtrl* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void WriteArchiveBytes(CArchive* p0, void* p1, uint p2);
+	public static unsafe partial void WriteArchiveBytes(CArchive* p0, void* p1, uint p2);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe uint ReadArchiveBytes(CArchive* p0, void* p1, uint p2);
+	public static unsafe partial uint ReadArchiveBytes(CArchive* p0, void* p1, uint p2);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void AfxThrowArchiveException(int p0, char* p1);
+	public static unsafe partial void AfxThrowArchiveException(int p0, char* p1);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void FreePlex(CPlex* p0);
+	public static unsafe partial void FreePlex(CPlex* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern void AfxThrowInvalidArgException();
+	public static partial void AfxThrowInvalidArgException();
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void DestroyRegistrationDialog(CDialog* p0);
+	public static unsafe partial void DestroyRegistrationDialog(CDialog* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void InitListControl(CBCGPListCtrl* p0);
+	public static unsafe partial void InitListControl(CBCGPListCtrl* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void OnSysCommandHandler(CBCGPDialog* p0, uint p1, int p2);
+	public static unsafe partial void OnSysCommandHandler(CBCGPDialog* p0, uint p1, int p2);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe int OnCreateDialog(CBCGPDialog* p0, tagCREATESTRUCTW* p1);
+	public static unsafe partial int OnCreateDialog(CBCGPDialog* p0, tagCREATESTRUCTW* p1);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe char* SysAllocString(char* p0);
+	public static unsafe partial char* SysAllocString(char* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void ResetGridItem(CBCGPGridItem* p0);
+	public static unsafe partial void ResetGridItem(CBCGPGridItem* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe CRuntimeClass* GetGridItemRuntimeClass();
+	public static unsafe partial CRuntimeClass* GetGridItemRuntimeClass();
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe CRuntimeClass* GetVisualManagerRuntimeClass();
+	public static unsafe partial CRuntimeClass* GetVisualManagerRuntimeClass();
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", EntryPoint = "", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void ApplyVisualManagerSettings(CBCGPVisualManager2013* p0);
+	public static unsafe partial void ApplyVisualManagerSettings(CBCGPVisualManager2013* p0);
 
 	/// <summary>
 	/// Ties each resource control id to the member window at a fixed byte offset inside the dialog
@@ -207,15 +187,14 @@ internal partial class Module1
 			CBCGPGridItem** ptr = pElements;
 			while (num > 0u)
 			{
-				// Each chunk is capped at 536870911 elements so that the byte count (count * 4)
-				// still fits in a uint. For example, 600000000 items go out as 536870911 and then
+				// Each chunk is capped at 536870911 elements so that the byte count (count times
+				// the pointer size) still fits in a uint. For example, 600000000 items go out as 536870911 and then
 				// 63129089.
 				uint num2 = (num < 536870911u) ? num : 536870911u;
-				WriteArchiveBytes(ar, ptr, num2 * 4u);
+				WriteArchiveBytes(ar, ptr, num2 * (uint)sizeof(CBCGPGridItem*));
 				num -= num2;
-				// Advances by bytes rather than elements because each element is taken as 4 bytes
-				// wide, matching the size passed to the write.
-				ptr = (CBCGPGridItem**)((byte*)ptr + num2 * 4u);
+				// Advances by bytes rather than elements, matching the size passed to the write.
+				ptr = (CBCGPGridItem**)((byte*)ptr + num2 * (uint)sizeof(CBCGPGridItem*));
 			}
 		}
 		else
@@ -225,7 +204,7 @@ internal partial class Module1
 			while (num3 > 0u)
 			{
 				uint num4 = (num3 < 536870911u) ? num3 : 536870911u;
-				uint num5 = num4 * 4u;
+				uint num5 = num4 * (uint)sizeof(CBCGPGridItem*);
 				// A short read means the archive ended early. Exception code 3 is raised, and the
 				// loop is never left with a partly filled chunk treated as complete.
 				if (ReadArchiveBytes(ar, ptr2, num5) != num5)
@@ -491,5 +470,119 @@ internal partial class Module1
 	internal unsafe static CRuntimeClass* GetVisualRuntimeClass()
 	{
 		return GetVisualManagerRuntimeClass();
+	}
+
+	// The module's three global objects, in static native storage made when the module starts.
+	internal unsafe static CKernelForPstPasswordApp* theApp = (CKernelForPstPasswordApp*)AllocObject(sizeof(CKernelForPstPasswordApp));
+	internal unsafe static GCHandleRef* asposeRoot = NewAsposeRoot();
+	internal unsafe static CVisualManager2013WithCaptionIcon* visualManager = (CVisualManager2013WithCaptionIcon*)AllocObject(sizeof(CVisualManager2013WithCaptionIcon));
+
+	internal unsafe static GCHandleRef* NewAsposeRoot()
+	{
+		GCHandleRef* p = (GCHandleRef*)AllocObject(sizeof(GCHandleRef));
+		*(int*)p = (int)GCHandle.ToIntPtr(GCHandle.Alloc(new CCommonAsposeManager()));
+		return p;
+	}
+
+	internal unsafe static void bal()
+	{
+		ResetPasswordAppState(theApp);
+	}
+
+	internal unsafe static void bap()
+	{
+		GetAsposeManager(asposeRoot).UnInitlizeClass();
+		FreeHandleRef(asposeRoot);
+	}
+
+	internal unsafe static void bar()
+	{
+		ApplyCaptionIconVisualManager(visualManager);
+	}
+
+	internal unsafe static void arl(NodeList* p)
+	{
+		RemoveAll(p);
+	}
+
+	internal unsafe static void axv(CDlgRecoveryProgress* p, CListCtrl* pList, int nCol, int cx)
+	{
+		// LVM_SETCOLUMNWIDTH
+		SendMessageW(*(HWND__**)((nint)pList + 32), 4126u, (uint)nCol, cx);
+	}
+
+	internal unsafe static void avj(void* p)
+	{
+		if (p != null)
+		{
+			DestroyWindow(*(HWND__**)((nint)p + 32));
+		}
+	}
+
+	public static partial void _com_issue_error(int p0)
+	{
+		ThrowComError(p0);
+	}
+
+	// Each dialog's own message map, linked to the dialog base's.
+	internal unsafe static AFX_MSGMAP* migrationMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
+	internal unsafe static AFX_MSGMAP* welcomeMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
+	internal unsafe static AFX_MSGMAP* recoveryMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
+	internal unsafe static AFX_MSGMAP* registrationMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
+	internal unsafe static AFX_MSGMAP* sourceTargetMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
+	internal unsafe static AFX_MSGMAP* filtersMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
+	internal unsafe static AFX_MSGMAP* aboutMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
+	internal unsafe static AFX_MSGMAP* mailBoxMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
+	internal unsafe static AFX_MSGMAP* registrationUrlMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
+	internal unsafe static AFX_MSGMAP* pleaseWaitMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
+
+	internal unsafe static AFX_MSGMAP* aun()
+	{
+		return migrationMessageMap;
+	}
+
+	internal unsafe static AFX_MSGMAP* awr()
+	{
+		return welcomeMessageMap;
+	}
+
+	internal unsafe static AFX_MSGMAP* axl()
+	{
+		return recoveryMessageMap;
+	}
+
+	internal unsafe static AFX_MSGMAP* azy()
+	{
+		return registrationMessageMap;
+	}
+
+	internal unsafe static AFX_MSGMAP* ayl()
+	{
+		return sourceTargetMessageMap;
+	}
+
+	internal unsafe static AFX_MSGMAP* apd()
+	{
+		return filtersMessageMap;
+	}
+
+	internal unsafe static AFX_MSGMAP* aru()
+	{
+		return aboutMessageMap;
+	}
+
+	internal unsafe static AFX_MSGMAP* asn()
+	{
+		return mailBoxMessageMap;
+	}
+
+	internal unsafe static AFX_MSGMAP* ati()
+	{
+		return registrationUrlMessageMap;
+	}
+
+	internal unsafe static AFX_MSGMAP* atv()
+	{
+		return pleaseWaitMessageMap;
 	}
 }

@@ -1,3 +1,4 @@
+using ATL;
 using b;
 using System;
 using System.Diagnostics;
@@ -644,11 +645,11 @@ internal partial class Module1
 			{
 				do
 				{
-					// The chunk is capped at 536870911 elements so that the count times 4 bytes
-					// still fits in a uint. With 600000000 elements the first pass moves 536870911
-					// and the second moves 63129089.
+					// The chunk is capped at 536870911 elements so that the count times the pointer
+					// size still fits in a uint. With 600000000 elements the first pass moves
+					// 536870911 and the second moves 63129089.
 					uint num3 = ((num2 >= 536870911) ? 536870911u : num2);
-					WriteArchiveBytes(ar, ptr2, num3 * 4);
+					WriteArchiveBytes(ar, ptr2, num3 * (uint)sizeof(CBCGPGridRow*));
 					num2 -= num3;
 					ptr2 += num3;
 				}
@@ -664,7 +665,7 @@ internal partial class Module1
 				do
 				{
 					uint num3 = ((num2 >= 536870911) ? 536870911u : num2);
-					uint num4 = num3 * 4;
+					uint num4 = num3 * (uint)sizeof(CBCGPGridRow*);
 					// A short read means the archive ended early. This raises an archive exception
 					// with cause 3 instead of leaving the array partly filled.
 					if (ReadArchiveBytes(ar, ptr2, num4) != num4)
@@ -699,7 +700,7 @@ internal partial class Module1
 				do
 				{
 					// The same per-chunk cap as the row-pointer overload, since int elements are
-					// also 4 bytes.
+					// no wider than a pointer.
 					uint num3 = ((num2 >= 536870911) ? 536870911u : num2);
 					WriteArchiveBytes(ar, ptr2, num3 * 4);
 					num2 -= num3;
