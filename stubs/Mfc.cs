@@ -438,7 +438,8 @@ internal partial class Module1
 
 	public static unsafe partial void WriteArchiveBytes(CArchive* p0, void* p1, uint p2)
 	{
-		p0->m_lpBuf = (byte*)Marshal.ReAllocHGlobal((IntPtr)p0->m_lpBuf, (IntPtr)(p0->m_nLength + p2));
+		IntPtr size = (IntPtr)(p0->m_nLength + p2);
+		p0->m_lpBuf = (byte*)(p0->m_lpBuf == null ? Marshal.AllocHGlobal(size) : Marshal.ReAllocHGlobal((IntPtr)p0->m_lpBuf, size));
 		Buffer.MemoryCopy(p1, p0->m_lpBuf + p0->m_nLength, p2, p2);
 		p0->m_nLength += (int)p2;
 	}
