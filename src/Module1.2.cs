@@ -188,8 +188,8 @@ internal partial class Module1
 			while (num > 0u)
 			{
 				// Each chunk is capped at 536870911 elements so that the byte count (count times
-				// the pointer size) still fits in a uint. For example, 600000000 items go out as 536870911 and then
-				// 63129089.
+				// the pointer size) still fits in a uint. For example, 600000000 items go out as
+				// 536870911 and then 63129089.
 				uint num2 = (num < 536870911u) ? num : 536870911u;
 				WriteArchiveBytes(ar, ptr, num2 * (uint)sizeof(CBCGPGridItem*));
 				num -= num2;
