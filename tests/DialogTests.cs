@@ -4,14 +4,9 @@ using Xunit;
 
 public unsafe class DialogTests
 {
-	private static HostWindow Child(byte* dialog, int id)
-	{
-		return Host.Child(dialog, id);
-	}
-
 	private static void SetCheck(byte* dialog, int id, uint check)
 	{
-		Module1.SendMessageW((HWND__*)Host.Windows.IndexOf(Child(dialog, id)), 241u, check, 0);
+		Module1.SendMessageW((HWND__*)Host.Windows.IndexOf(Host.Child(dialog, id)), 241u, check, 0);
 	}
 
 	private static int Key(Program.Translate translate, byte* dialog, int key)
@@ -27,15 +22,15 @@ public unsafe class DialogTests
 		for (int i = 0; i < Program.Dialogs.Length; i++)
 		{
 			byte* dialog = Program.Create(Program.Dialogs[i].Name);
-			var members = Program.Dialogs[i].Template.Select(id => Child(dialog, id)).Where(c => c.Object >= dialog && c.Object < dialog + Program.Dialogs[i].Size).ToArray();
+			var members = Program.Dialogs[i].Template.Select(id => Host.Child(dialog, id)).Where(c => c.Object >= dialog && c.Object < dialog + Program.Dialogs[i].Size).ToArray();
 			Assert.Equal(bound[i], members.Length);
 			Assert.All(members, c => Assert.Equal(Host.Windows.IndexOf(c), *(int*)(c.Object + 32)));
 		}
 		// The filters dialog's Cancel (2) sits at 12872, the please-wait dialog's bar (1035) at 448.
 		byte* filters = Program.Create("filters");
-		Assert.Equal(Host.Windows.IndexOf(Child(filters, 2)), *(int*)(filters + 12872 + 32));
+		Assert.Equal(Host.Windows.IndexOf(Host.Child(filters, 2)), *(int*)(filters + 12872 + 32));
 		byte* wait = Program.Create("please wait");
-		Assert.Equal(Host.Windows.IndexOf(Child(wait, 1035)), *(int*)(wait + 448 + 32));
+		Assert.Equal(Host.Windows.IndexOf(Host.Child(wait, 1035)), *(int*)(wait + 448 + 32));
 	}
 
 	[Fact]
@@ -66,7 +61,7 @@ public unsafe class DialogTests
 			Module1.UpdateFirstFilterGroup((CDlg365Filters*)dialog);
 			Module1.UpdateSecondFilterGroup((CDlg365Filters*)dialog);
 			Module1.UpdateThirdFilterGroup((CDlg365Filters*)dialog);
-			Assert.All(groups.SelectMany(g => g.Skip(1)), id => Assert.Equal(check == 1, Child(dialog, id).Enabled));
+			Assert.All(groups.SelectMany(g => g.Skip(1)), id => Assert.Equal(check == 1, Host.Child(dialog, id).Enabled));
 		}
 	}
 
@@ -74,7 +69,7 @@ public unsafe class DialogTests
 	public void MailboxSelection()
 	{
 		byte* dialog = Program.Create("mailbox");
-		HostWindow list = Child(dialog, 1030);
+		HostWindow list = Host.Child(dialog, 1030);
 		Module1.SelectAllMailBoxes((CDlgMailBoxSelection*)dialog);
 		Module1.DeselectAllMailBoxes((CDlgMailBoxSelection*)dialog);
 		Assert.Empty(list.ItemChecks);
@@ -86,13 +81,13 @@ public unsafe class DialogTests
 
 		int[] imap = { 1001, 1004, 1030, 1005, 1006 };
 		Module1.UncheckImap((CDlgMailBoxSelection*)dialog);
-		Assert.All(imap, id => Assert.False(Child(dialog, id).Enabled));
+		Assert.All(imap, id => Assert.False(Host.Child(dialog, id).Enabled));
 		Module1.CheckImap((CDlgMailBoxSelection*)dialog);
-		Assert.Equal(1, Child(dialog, 1012).Check);
-		Assert.All(imap, id => Assert.True(Child(dialog, id).Enabled));
+		Assert.Equal(1, Host.Child(dialog, 1012).Check);
+		Assert.All(imap, id => Assert.True(Host.Child(dialog, id).Enabled));
 		SetCheck(dialog, 1012, 0);
 		Module1.UpdateImapControls((CDlgMailBoxSelection*)dialog);
-		Assert.All(imap, id => Assert.False(Child(dialog, id).Enabled));
+		Assert.All(imap, id => Assert.False(Host.Child(dialog, id).Enabled));
 
 		Assert.Equal(1, Module1.OnCloseRequest((CDlgMailBoxSelection*)dialog, 0, 0));
 		Assert.True(Host.Window(dialog).Destroyed);
@@ -107,7 +102,7 @@ public unsafe class DialogTests
 		Assert.Equal(1, *(int*)(dialog + 536));
 		Module1.OnTimer((CDlgPleaseWaitDlg*)dialog, 1);
 		Module1.OnTimer((CDlgPleaseWaitDlg*)dialog, 1);
-		Assert.Equal(20, Child(dialog, 1035).Position);
+		Assert.Equal(20, Host.Child(dialog, 1035).Position);
 		Assert.Equal(2, Host.Window(dialog).Repaints);
 	}
 
@@ -134,7 +129,7 @@ public unsafe class DialogTests
 
 		byte* recovery = Program.Create("recovery");
 		Module1.InitRecoveryList((CDlgRecoveryProgress*)recovery);
-		HostWindow list = Child(recovery, 1003);
+		HostWindow list = Host.Child(recovery, 1003);
 		Assert.Equal((4126u, 1u, 44), (list.LastMessage, list.LastWParam, list.LastLParam));
 
 		byte* registration = Program.Create("registration");
