@@ -1,5 +1,5 @@
 using ATL;
-using b;
+using CrtImplementationDetails;
 using System;
 using System.Diagnostics;
 using System.Runtime;
@@ -35,57 +35,57 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool ShouldInitializeModule()
 	{
-		// The module initializes either on the first path while gx is clear, or on the second path
-		// while gz is clear and native startup has not begun.
-		return (amc() && !gx) || (amd() && !gz && __native_startup_state == __enative_startup_state.__uninitialized);
+		// The module initializes either on the first path while initializedPerProcess is clear, or on
+		// the second path while initializedNative is clear and native startup has not begun.
+		return (HasPerProcess() && !initializedPerProcess) || (HasNative() && !initializedNative && __native_startup_state == __enative_startup_state.__uninitialized);
 	}
 
 	internal static void ResetExitCallbackFlag()
 	{
-		gp = 0;
+		exitCallbackFlag = 0;
 	}
 
 	internal static void ResetExitCalledFlag()
 	{
-		gf = 0;
+		exitCalledFlag = 0;
 	}
 
 	internal static void ResetEnteredFlag()
 	{
-		gk = false;
+		enteredFlag = false;
 	}
 
-	internal static void ResetProgressState1()
+	internal static void ResetDefaultDomainProgress()
 	{
-		gs = Progress.State.Uninitialized;
+		defaultDomainProgress = Progress.State.Uninitialized;
 	}
 
-	internal static void ResetProgressState2()
+	internal static void ResetNativeProgress()
 	{
-		gn = Progress.State.Uninitialized;
+		nativeProgress = Progress.State.Uninitialized;
 	}
 
-	internal static void ResetProgressState3()
+	internal static void ResetPerProcessProgress()
 	{
-		gv = Progress.State.Uninitialized;
+		perProcessProgress = Progress.State.Uninitialized;
 	}
 
-	internal static void ResetProgressState4()
+	internal static void ResetPerAppDomainProgress()
 	{
-		gi = Progress.State.Uninitialized;
+		perAppDomainProgress = Progress.State.Uninitialized;
 	}
 
 	internal unsafe static void InitializeDefaultAppDomain(LanguageSupport* p)
 	{
 		SetHandleSlotText((GCHandleSlot*)p, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		amf();
+		SetUpDefaultDomain();
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void RegisterDomainUnload(LanguageSupport* p)
 	{
 		SetHandleSlotText((GCHandleSlot*)p, "The C++ module failed to load during registration for the unload events.\n");
-		bba(new EventHandler(DomainUnload));
+		AddUnloadHandler(new EventHandler(DomainUnload));
 	}
 
 	internal static void InvokeAppExitCallback()
@@ -95,19 +95,19 @@ internal partial class Module1
 
 	/// <summary>
 	/// This resets the entered and startup flags so that ShouldInitializeModule can report true
-	/// again. _cexit runs only when hd shows native startup was done here.
+	/// again. _cexit runs only when initializedNativeFromCctor shows native startup was done here.
 	/// </summary>
 	internal unsafe static int NativeExitCallback(void* cookie)
 	{
 		_exit_callback();
-		gx = false;
-		if (hd)
+		initializedPerProcess = false;
+		if (initializedNativeFromCctor)
 		{
 			_cexit();
 			__native_startup_state = __enative_startup_state.__uninitialized;
-			hd = false;
+			initializedNativeFromCctor = false;
 		}
-		gz = false;
+		initializedNative = false;
 		return 0;
 	}
 
@@ -115,15 +115,16 @@ internal partial class Module1
 	[PrePrepareMethod]
 	internal static void DomainUnload(object source, EventArgs arguments)
 	{
-		// gp must be set first, and the exchange on gf lets only the first unload run the exit
-		// callbacks. The handler that takes ha to zero also runs amw.
-		if (gp != 0 && Interlocked.Exchange(ref gf, 1) == 0)
+		// exitCallbackFlag must be set first, and the exchange on exitCalledFlag lets only the first
+		// unload run the exit callbacks. The handler that takes domainCount to zero also runs
+		// TearDownDefaultDomain.
+		if (exitCallbackFlag != 0 && Interlocked.Exchange(ref exitCalledFlag, 1) == 0)
 		{
-			bool flag = Interlocked.Decrement(ref ha) == 0;
+			bool flag = Interlocked.Decrement(ref domainCount) == 0;
 			_app_exit_callback();
 			if (flag)
 			{
-				amw();
+				TearDownDefaultDomain();
 			}
 		}
 	}
@@ -135,21 +136,21 @@ internal partial class Module1
 		try
 		{
 			// This balances the increment made in Initialize. Only the call that reaches zero runs
-			// amw.
-			bool flag = Interlocked.Decrement(ref ha) == 0;
+			// TearDownDefaultDomain.
+			bool flag = Interlocked.Decrement(ref domainCount) == 0;
 			InvokeAppExitCallback();
 			if (flag)
 			{
-				amw();
+				TearDownDefaultDomain();
 			}
 		}
 		catch (Exception ex)
 		{
-			baz(innerException, ex);
+			ThrowCleanupException(innerException, ex);
 		}
 		catch
 		{
-			baz(innerException, null);
+			ThrowCleanupException(innerException, null);
 		}
 	}
 
@@ -170,10 +171,10 @@ internal partial class Module1
 			}
 			finally
 			{
-				Interlocked.Increment(ref ha);
+				Interlocked.Increment(ref domainCount);
 				flag = true;
 			}
-			amt(p);
+			InitializeModule(p);
 		}
 		catch (Exception innerException)
 		{
@@ -183,7 +184,7 @@ internal partial class Module1
 			}
 			// The slot holds the text of the last stage reached, so the failure message names
 			// where loading stopped.
-			bax(GetHandleSlotText((GCHandleSlot*)p), innerException);
+			ThrowModuleLoadException(GetHandleSlotText((GCHandleSlot*)p), innerException);
 		}
 		catch
 		{
@@ -191,7 +192,7 @@ internal partial class Module1
 			{
 				Cleanup(p, null);
 			}
-			bax(GetHandleSlotText((GCHandleSlot*)p), null);
+			ThrowModuleLoadException(GetHandleSlotText((GCHandleSlot*)p), null);
 		}
 	}
 
@@ -239,9 +240,9 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static ValueType GetLockHandle()
 	{
-		if (hk != null)
+		if (lockHandle != null)
 		{
-			IntPtr val = new IntPtr(hk);
+			IntPtr val = new IntPtr(lockHandle);
 			return GCHandle.FromIntPtr(val);
 		}
 		return null;
@@ -251,7 +252,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsLockInitialized()
 	{
-		return ank() != null;
+		return GetLockObject() != null;
 	}
 
 	[DebuggerStepThrough]
@@ -262,11 +263,11 @@ internal partial class Module1
 		if (!IsLockInitialized())
 		{
 			object obj = new object();
-			hk = null;
-			anj(obj);
-			hl = 0;
+			lockHandle = null;
+			SetLockObject(obj);
+			lockReferenceCount = 0;
 		}
-		hl++;
+		lockReferenceCount++;
 	}
 
 	[DebuggerStepThrough]
@@ -278,7 +279,7 @@ internal partial class Module1
 		// then skip ExitLock.
 		if (IsLockInitialized())
 		{
-			Monitor.Enter(ank());
+			Monitor.Enter(GetLockObject());
 			result = true;
 		}
 		return result;
@@ -291,7 +292,7 @@ internal partial class Module1
 		bool result = false;
 		if (IsLockInitialized())
 		{
-			Monitor.Exit(ank());
+			Monitor.Exit(GetLockObject());
 			result = true;
 		}
 		return result;
@@ -308,11 +309,11 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static void ReleaseLockReference()
 	{
-		hl--;
-		// When the last reference is released, anl runs.
-		if (hl == 0)
+		lockReferenceCount--;
+		// When the last reference is released, FreeLockHandle runs.
+		if (lockReferenceCount == 0)
 		{
-			anl();
+			FreeLockHandle();
 		}
 	}
 
@@ -326,9 +327,9 @@ internal partial class Module1
 			// 128 bytes give 32 slots of 4-byte function pointers, which matches the size of 32.
 			// Begin and end start equal, which marks an empty exit list.
 			IntPtr ptr = Marshal.AllocHGlobal(128);
-			hi = (delegate*<void>*)_encode_pointer(ptr.ToPointer());
-			hj = hi;
-			hh = 32u;
+			__onexitbegin_m = (delegate*<void>*)_encode_pointer(ptr.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size = 32u;
 			result = 1;
 		}
 		return result;

@@ -3,9 +3,9 @@
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
-using b;
+using CrtImplementationDetails;
 
-namespace b
+namespace CrtImplementationDetails
 {
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	internal struct LanguageSupport
@@ -46,26 +46,26 @@ internal enum __enative_startup_state
 
 internal partial class Module1
 {
-	internal static bool gx;
-	internal static bool gz;
-	internal static bool hd;
-	internal static bool gk;
-	internal static int gp;
-	internal static int gf;
-	internal static int ha;
-	internal static int hl;
-	internal static Progress.State gs;
-	internal static Progress.State gn;
-	internal static Progress.State gv;
-	internal static Progress.State gi;
-	internal unsafe static void* hk;
+	internal static bool initializedPerProcess;
+	internal static bool initializedNative;
+	internal static bool initializedNativeFromCctor;
+	internal static bool enteredFlag;
+	internal static int exitCallbackFlag;
+	internal static int exitCalledFlag;
+	internal static int domainCount;
+	internal static int lockReferenceCount;
+	internal static Progress.State defaultDomainProgress;
+	internal static Progress.State nativeProgress;
+	internal static Progress.State perProcessProgress;
+	internal static Progress.State perAppDomainProgress;
+	internal unsafe static void* lockHandle;
 	// The exit lists hold delegate*<void> entries. Their ends are kept as void*: Debian's Mono
 	// aborts on any signature that names a pointer to a function pointer.
-	internal unsafe static void* hi;
-	internal unsafe static void* hj;
+	internal unsafe static void* __onexitbegin_m;
+	internal unsafe static void* __onexitend_m;
 	internal unsafe static void* __onexitbegin_app_domain;
 	internal unsafe static void* __onexitend_app_domain;
-	internal static uint hh;
+	internal static uint __exit_list_size;
 	internal static uint __exit_list_size_app_domain;
 	internal static uint __native_dllmain_reason = uint.MaxValue;
 	internal static uint __native_vcclrit_reason = uint.MaxValue;
@@ -86,56 +86,56 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void amt(LanguageSupport* p)
+	internal unsafe static void InitializeModule(LanguageSupport* p)
 	{
 		ResetExitCallbackFlag();
 		ResetExitCalledFlag();
 		ResetEnteredFlag();
-		ResetProgressState1();
-		ResetProgressState2();
-		ResetProgressState3();
-		ResetProgressState4();
+		ResetDefaultDomainProgress();
+		ResetNativeProgress();
+		ResetPerProcessProgress();
+		ResetPerAppDomainProgress();
 		if (!IsDllMainReasonSafe())
 		{
 			throw new InvalidOperationException();
 		}
-		gs = Progress.State.Started;
+		defaultDomainProgress = Progress.State.Started;
 		InitializeDefaultAppDomain(p);
-		gs = Progress.State.Completed;
+		defaultDomainProgress = Progress.State.Completed;
 		SetHandleSlotText((GCHandleSlot*)p, "The C++ module failed to load during native initialization.\n");
-		gn = Progress.State.Started;
+		nativeProgress = Progress.State.Started;
 		__native_startup_state = __enative_startup_state.__initializing;
 		__native_startup_state = __enative_startup_state.__initialized;
-		hd = true;
-		gz = true;
-		gn = Progress.State.Completed;
+		initializedNativeFromCctor = true;
+		initializedNative = true;
+		nativeProgress = Progress.State.Completed;
 		SetHandleSlotText((GCHandleSlot*)p, "The C++ module failed to load during process initialization.\n");
-		gv = Progress.State.Started;
+		perProcessProgress = Progress.State.Started;
 		_initatexit_m();
 		RegisterCleanupOne();
 		RegisterCleanupTwo();
 		RegisterCleanupThree();
-		gx = true;
-		gv = Progress.State.Completed;
+		initializedPerProcess = true;
+		perProcessProgress = Progress.State.Completed;
 		SetHandleSlotText((GCHandleSlot*)p, "The C++ module failed to load during appdomain initialization.\n");
-		gi = Progress.State.Started;
+		perAppDomainProgress = Progress.State.Started;
 		_initatexit_app_domain();
-		gp = 1;
-		gi = Progress.State.Completed;
+		exitCallbackFlag = 1;
+		perAppDomainProgress = Progress.State.Completed;
 		RegisterDomainUnload(p);
 	}
 
-	internal static bool amc()
+	internal static bool HasPerProcess()
 	{
 		return true;
 	}
 
-	internal static bool amd()
+	internal static bool HasNative()
 	{
 		return true;
 	}
 
-	internal unsafe static void amf()
+	internal unsafe static void SetUpDefaultDomain()
 	{
 		// One app domain here: the default domain's set-up runs in place.
 		if (ShouldInitializeModule())
@@ -144,45 +144,45 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void amw()
+	internal unsafe static void TearDownDefaultDomain()
 	{
-		if (amc() || amd())
+		if (HasPerProcess() || HasNative())
 		{
 			NativeExitCallback(null);
 		}
 	}
 
-	internal static void bba(EventHandler handler)
+	internal static void AddUnloadHandler(EventHandler handler)
 	{
 		AppDomain.CurrentDomain.DomainUnload += handler;
 		AppDomain.CurrentDomain.ProcessExit += handler;
 	}
 
-	internal static void bax(string message, Exception innerException)
+	internal static void ThrowModuleLoadException(string message, Exception innerException)
 	{
 		throw new InvalidOperationException(message, innerException);
 	}
 
-	internal static void baz(Exception innerException, Exception nestedException)
+	internal static void ThrowCleanupException(Exception innerException, Exception nestedException)
 	{
 		throw new AggregateException(new[] { innerException, nestedException }.Where(e => e != null));
 	}
 
-	internal unsafe static void anj(object lockObject)
+	internal unsafe static void SetLockObject(object lockObject)
 	{
-		hk = GCHandle.ToIntPtr(GCHandle.Alloc(lockObject)).ToPointer();
+		lockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(lockObject)).ToPointer();
 	}
 
-	internal static object ank()
+	internal static object GetLockObject()
 	{
 		ValueType handle = GetLockHandle();
 		return handle == null ? null : ((GCHandle)handle).Target;
 	}
 
-	internal unsafe static void anl()
+	internal unsafe static void FreeLockHandle()
 	{
-		GCHandle.FromIntPtr(new IntPtr(hk)).Free();
-		hk = null;
+		GCHandle.FromIntPtr(new IntPtr(lockHandle)).Free();
+		lockHandle = null;
 	}
 
 	internal unsafe static void* _encode_pointer(void* p)
@@ -195,16 +195,16 @@ internal partial class Module1
 		bool locked = EnterLock();
 		try
 		{
-			// hh counts 4-byte slots, so a list of hh * 4 bytes holds half as many pointers here.
-			long count = (void**)hj - (void**)hi;
-			if (count * sizeof(void*) >= hh * 4L)
+			// __exit_list_size counts 4-byte slots, so the list's bytes hold half as many pointers here.
+			long count = (void**)__onexitend_m - (void**)__onexitbegin_m;
+			if (count * sizeof(void*) >= __exit_list_size * 4L)
 			{
-				hi = Marshal.ReAllocHGlobal((IntPtr)hi, (IntPtr)(hh * 8L)).ToPointer();
-				hj = (void**)hi + count;
-				hh *= 2;
+				__onexitbegin_m = Marshal.ReAllocHGlobal((IntPtr)__onexitbegin_m, (IntPtr)(__exit_list_size * 8L)).ToPointer();
+				__onexitend_m = (void**)__onexitbegin_m + count;
+				__exit_list_size *= 2;
 			}
-			*(void**)hj = func;
-			hj = (void**)hj + 1;
+			*(void**)__onexitend_m = func;
+			__onexitend_m = (void**)__onexitend_m + 1;
 			return 0;
 		}
 		finally
@@ -218,7 +218,7 @@ internal partial class Module1
 
 	internal unsafe static void _exit_callback()
 	{
-		RunExitList(ref hi, ref hj);
+		RunExitList(ref __onexitbegin_m, ref __onexitend_m);
 	}
 
 	internal unsafe static void _app_exit_callback()

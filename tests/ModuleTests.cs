@@ -1,6 +1,6 @@
 using System;
 using System.Net;
-using b;
+using CrtImplementationDetails;
 using Xunit;
 
 // The module's start and shut-down change its global state, so no two tests run at once.
@@ -12,8 +12,8 @@ public unsafe class ModuleTests
 	public void ModuleStartAndShutDown()
 	{
 		// Loaded: the lock is held and the process exit list holds the three cleanups.
-		Assert.NotNull(Module1.ank());
-		Assert.Equal(3, (void**)Module1.hj - (void**)Module1.hi);
+		Assert.NotNull(Module1.GetLockObject());
+		Assert.Equal(3, (void**)Module1.__onexitend_m - (void**)Module1.__onexitbegin_m);
 		NodeList* list = (NodeList*)((byte*)Module1.theApp + 804);
 		Host.FillList(list, "inbox");
 		CCommonAsposeManager manager = Module1.GetAsposeManager(Module1.asposeRoot);
@@ -23,7 +23,7 @@ public unsafe class ModuleTests
 		Assert.Equal(0, *(int*)((byte*)list + 12));
 		Assert.Null(manager.m_credentials);
 		Assert.Equal(0, *(int*)Module1.asposeRoot);
-		Assert.Null(Module1.ank());
+		Assert.Null(Module1.GetLockObject());
 
 		// A stage that fails is reported with the text its slot holds.
 		Module1.__native_dllmain_reason = 0;
