@@ -53,7 +53,7 @@ internal unsafe static class Program
 			case "filters":
 				foreach (int id in new[] { 1012, 1015, 1033 })
 				{
-					Module1.SendMessageW(*(HWND__**)((byte*)Module1.bcw((CWnd*)dialog, id) + 32), 241u, 1u, 0);
+					Module1.SendMessageW(*(HWND__**)((byte*)Module1.GetDlgItem((CWnd*)dialog, id) + 32), 241u, 1u, 0);
 				}
 				Module1.UpdateFirstFilterGroup((CDlg365Filters*)dialog);
 				Module1.UpdateSecondFilterGroup((CDlg365Filters*)dialog);

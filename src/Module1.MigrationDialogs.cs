@@ -18,7 +18,7 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial CRuntimeClass* bgp();
+	public static unsafe partial CRuntimeClass* GetWndRuntimeClass();
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
@@ -26,7 +26,7 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void InitRegistrationDialog(CDialog* p0);
+	public static unsafe partial void OnInitDialog(CDialog* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -58,11 +58,11 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void DestroyRegistrationDialog(CDialog* p0);
+	public static unsafe partial void EndDialog(CDialog* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void InitListControl(CBCGPListCtrl* p0);
+	public static unsafe partial void DestroyListCtrl(CBCGPListCtrl* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
@@ -90,7 +90,7 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void ApplyVisualManagerSettings(CBCGPVisualManager2013* p0);
+	public static unsafe partial void DestroyVisualManager2013(CBCGPVisualManager2013* p0);
 
 	/// <summary>
 	/// Ties each resource control id to the member window at a fixed byte offset inside the dialog
@@ -236,7 +236,7 @@ internal partial class Module1
 
 	internal unsafe static CRuntimeClass* GetDialogRuntimeClass()
 	{
-		return bgp();
+		return GetWndRuntimeClass();
 	}
 
 	internal unsafe static void BindWelcomeControls(CDlgPstTo365WelcomeScreen* p, CDataExchange* pDX)
@@ -269,12 +269,12 @@ internal partial class Module1
 
 	internal unsafe static CRuntimeClass* GetRecoveryRuntimeClass()
 	{
-		return bgp();
+		return GetWndRuntimeClass();
 	}
 
-	internal unsafe static void InitListCtrlEx(CBCGPListCtrlEx* p)
+	internal unsafe static void DestroyListCtrlEx(CBCGPListCtrlEx* p)
 	{
-		InitListControl((CBCGPListCtrl*)p);
+		DestroyListCtrl((CBCGPListCtrl*)p);
 	}
 
 	internal unsafe static void BindRecoveryControls(CDlgRecoveryProgress* p, CDataExchange* pDX)
@@ -362,7 +362,7 @@ internal partial class Module1
 
 	internal unsafe static CRuntimeClass* GetReportRuntimeClass()
 	{
-		return bgp();
+		return GetWndRuntimeClass();
 	}
 
 	internal unsafe static void RefreshReportCtrl(CBCGPReportCtrlEX1* p)
@@ -402,7 +402,7 @@ internal partial class Module1
 
 	internal unsafe static CRuntimeClass* GetNewRegRuntimeClass()
 	{
-		return bgp();
+		return GetWndRuntimeClass();
 	}
 
 	internal unsafe static void BindRegistrationControls(CNewRegistrationOnline* p, CDataExchange* pDX)
@@ -429,12 +429,12 @@ internal partial class Module1
 
 	internal unsafe static void InitRegistrationDialogHandler(CNewRegistrationOnline* p)
 	{
-		InitRegistrationDialog((CDialog*)p);
+		OnInitDialog((CDialog*)p);
 	}
 
 	internal unsafe static void DestroyRegistrationDialogHandler(CNewRegistrationOnline* p)
 	{
-		DestroyRegistrationDialog((CDialog*)p);
+		EndDialog((CDialog*)p);
 	}
 
 	/// <summary>
@@ -462,9 +462,9 @@ internal partial class Module1
 		_atexit_m((delegate*<void>)(&bar));
 	}
 
-	internal unsafe static void ApplyCaptionIconVisualManager(CVisualManager2013WithCaptionIcon* p)
+	internal unsafe static void DestroyCaptionIconVisualManager(CVisualManager2013WithCaptionIcon* p)
 	{
-		ApplyVisualManagerSettings((CBCGPVisualManager2013*)p);
+		DestroyVisualManager2013((CBCGPVisualManager2013*)p);
 	}
 
 	internal unsafe static CRuntimeClass* GetVisualRuntimeClass()
@@ -497,7 +497,7 @@ internal partial class Module1
 
 	internal unsafe static void bar()
 	{
-		ApplyCaptionIconVisualManager(visualManager);
+		DestroyCaptionIconVisualManager(visualManager);
 	}
 
 	internal unsafe static void arl(NodeList* p)

@@ -368,7 +368,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyButtonFullColour(CButtonFullColour* p)
 	{
-		bdd((CBCGPButton*)p);
+		DestroyButton((CBCGPButton*)p);
 	}
 
 	internal unsafe static void DrawBorder(CButtonFullColour* p, CDC* pDC, CRect* rectClient, uint uiState)
@@ -377,13 +377,13 @@ internal partial class Module1
 
 	internal unsafe static void DrawButtonContent(CButtonFullColour* p, CDC* pDC, CRect* rectClient)
 	{
-		if (bca((CBCGPButton*)p) != 0)
+		if (IsChecked((CBCGPButton*)p) != 0)
 		{
-			bcb(pDC, (tagRECT*)rectClient, (uint)(*(int*)((byte*)p + 1924)));
+			FillSolidRect(pDC, (tagRECT*)rectClient, (uint)(*(int*)((byte*)p + 1924)));
 		}
 		else
 		{
-			bcb(pDC, (tagRECT*)rectClient, (uint)(*(int*)((byte*)p + 1920)));
+			FillSolidRect(pDC, (tagRECT*)rectClient, (uint)(*(int*)((byte*)p + 1920)));
 		}
 	}
 
@@ -393,7 +393,7 @@ internal partial class Module1
 		// becomes width 100 and height 50.
 		int top = *(int*)((byte*)lpRect + 4);
 		int left = *(int*)lpRect;
-		aob(p, left, top, *(int*)((byte*)lpRect + 8) - left, *(int*)((byte*)lpRect + 12) - top, bRepaint);
+		MoveWindow(p, left, top, *(int*)((byte*)lpRect + 8) - left, *(int*)((byte*)lpRect + 12) - top, bRepaint);
 	}
 
 	internal unsafe static void DoDataExchange(CWnd* p, CDataExchange* pDX)
@@ -429,12 +429,12 @@ internal partial class Module1
 
 	internal unsafe static CRuntimeClass* GetEditExBaseClass()
 	{
-		return bgp();
+		return GetWndRuntimeClass();
 	}
 
 	internal unsafe static void DestroyEditEx(CBCGPEditEx* p)
 	{
-		bxw((CBCGPEdit*)p);
+		DestroyEdit((CBCGPEdit*)p);
 	}
 
 	internal unsafe static void DoDataExchange(CDlg365Filters* p, CDataExchange* pDX)
@@ -458,61 +458,61 @@ internal partial class Module1
 
 	internal unsafe static void DestroyProgressDlgEx(CBCGPProgressDlgEx* p)
 	{
-		bwg((CBCGPProgressDlg*)p);
+		DestroyProgressDlg((CBCGPProgressDlg*)p);
 	}
 
 	internal unsafe static void UpdateFirstFilterGroup(CDlg365Filters* p)
 	{
 		// Controls 1013 and 1014 are enabled only while box 1012 is checked.
-		if (SendMessageW(*(HWND__**)((byte*)bcw((CWnd*)p, 1012) + 32), 240u, 0u, 0) != 0)
+		if (SendMessageW(*(HWND__**)((byte*)GetDlgItem((CWnd*)p, 1012) + 32), 240u, 0u, 0) != 0)
 		{
-			bwy(bcw((CWnd*)p, 1013), 1);
-			bwy(bcw((CWnd*)p, 1014), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1013), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1014), 1);
 		}
 		else
 		{
-			bwy(bcw((CWnd*)p, 1013), 0);
-			bwy(bcw((CWnd*)p, 1014), 0);
+			EnableWindow(GetDlgItem((CWnd*)p, 1013), 0);
+			EnableWindow(GetDlgItem((CWnd*)p, 1014), 0);
 		}
 	}
 
 	internal unsafe static void UpdateSecondFilterGroup(CDlg365Filters* p)
 	{
 		// Controls 1016 to 1021 follow the check state of box 1015.
-		if (SendMessageW(*(HWND__**)((byte*)bcw((CWnd*)p, 1015) + 32), 240u, 0u, 0) != 0)
+		if (SendMessageW(*(HWND__**)((byte*)GetDlgItem((CWnd*)p, 1015) + 32), 240u, 0u, 0) != 0)
 		{
-			bwy(bcw((CWnd*)p, 1016), 1);
-			bwy(bcw((CWnd*)p, 1017), 1);
-			bwy(bcw((CWnd*)p, 1018), 1);
-			bwy(bcw((CWnd*)p, 1019), 1);
-			bwy(bcw((CWnd*)p, 1020), 1);
-			bwy(bcw((CWnd*)p, 1021), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1016), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1017), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1018), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1019), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1020), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1021), 1);
 			return;
 		}
-		bwy(bcw((CWnd*)p, 1016), 0);
-		bwy(bcw((CWnd*)p, 1017), 0);
-		bwy(bcw((CWnd*)p, 1018), 0);
-		bwy(bcw((CWnd*)p, 1019), 0);
-		bwy(bcw((CWnd*)p, 1020), 0);
-		bwy(bcw((CWnd*)p, 1021), 0);
+		EnableWindow(GetDlgItem((CWnd*)p, 1016), 0);
+		EnableWindow(GetDlgItem((CWnd*)p, 1017), 0);
+		EnableWindow(GetDlgItem((CWnd*)p, 1018), 0);
+		EnableWindow(GetDlgItem((CWnd*)p, 1019), 0);
+		EnableWindow(GetDlgItem((CWnd*)p, 1020), 0);
+		EnableWindow(GetDlgItem((CWnd*)p, 1021), 0);
 	}
 
 	internal unsafe static void UpdateThirdFilterGroup(CDlg365Filters* p)
 	{
 		// Control 1034 follows the check state of box 1033.
-		if (SendMessageW(*(HWND__**)((byte*)bcw((CWnd*)p, 1033) + 32), 240u, 0u, 0) != 0)
+		if (SendMessageW(*(HWND__**)((byte*)GetDlgItem((CWnd*)p, 1033) + 32), 240u, 0u, 0) != 0)
 		{
-			bwy(bcw((CWnd*)p, 1034), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1034), 1);
 		}
 		else
 		{
-			bwy(bcw((CWnd*)p, 1034), 0);
+			EnableWindow(GetDlgItem((CWnd*)p, 1034), 0);
 		}
 	}
 
 	internal unsafe static void InitFiltersDialog(CDlg365Filters* p)
 	{
-		InitRegistrationDialog((CDialog*)p);
+		OnInitDialog((CDialog*)p);
 	}
 
 	internal unsafe static void FreeBstr(ATL.CComBSTR* p)
@@ -593,7 +593,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool StringNotEquals(NativeValue* str1, char* psz2)
 	{
-		return bzf(str1, psz2) != 0;
+		return Compare(str1, psz2) != 0;
 	}
 
 	internal unsafe static void ClearVariant(_variant_t* p)
@@ -609,7 +609,7 @@ internal partial class Module1
 	internal unsafe static COleVariant* CreateOleVariant(COleVariant* p, char* lpszSrc)
 	{
 		*(short*)p = 0;
-		bxr(p, lpszSrc);
+		SetString(p, lpszSrc);
 		return p;
 	}
 
@@ -736,7 +736,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool StringEquals(NativeValue* str1, NativeValue* str2)
 	{
-		return bzf(str1, bgv((AtlConstString*)str2)) == 0;
+		return Compare(str1, GetString((AtlConstString*)str2)) == 0;
 	}
 
 	internal unsafe static NativeValue* GetNext(NodeList* p, __POSITION** rPosition)
@@ -756,7 +756,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool StringEquals(NativeValue* str1, char* psz2)
 	{
-		return bzf(str1, psz2) == 0;
+		return Compare(str1, psz2) == 0;
 	}
 
 	internal unsafe static void RemoveAll(NodeList* p)
@@ -765,7 +765,7 @@ internal partial class Module1
 		// the block chain is freed last, because the nodes live inside those blocks.
 		for (NodeList.CNode* ptr = *(NodeList.CNode**)((byte*)p + 4); ptr != null; ptr = *(NodeList.CNode**)ptr)
 		{
-			bgw((NativeValue*)((byte*)ptr + 8));
+			ReleaseString((NativeValue*)((byte*)ptr + 8));
 		}
 		*(int*)((byte*)p + 12) = 0;
 		*(int*)((byte*)p + 16) = 0;
@@ -788,7 +788,7 @@ internal partial class Module1
 
 	internal unsafe static CRuntimeClass* GetAbout365BaseClass()
 	{
-		return bgp();
+		return GetWndRuntimeClass();
 	}
 
 	internal unsafe static void DoDataExchange(CDlgAbout365* p, CDataExchange* pDX)
@@ -809,22 +809,22 @@ internal partial class Module1
 
 	internal unsafe static void CloseAboutDialog(CDlgAbout365* p)
 	{
-		DestroyRegistrationDialog((CDialog*)p);
+		EndDialog((CDialog*)p);
 	}
 
 	internal unsafe static CRuntimeClass* GetEditEx1BaseClass()
 	{
-		return bgp();
+		return GetWndRuntimeClass();
 	}
 
 	internal unsafe static void DestroyEditEx1(CBCGPEditEx1* p)
 	{
-		bxw((CBCGPEdit*)p);
+		DestroyEdit((CBCGPEdit*)p);
 	}
 
 	internal unsafe static void DestroyExplorer(CExplorer1* p)
 	{
-		bdi((CWnd*)p);
+		DestroyWnd((CWnd*)p);
 	}
 
 	internal unsafe static void DoDataExchange(CDlgMailBoxSelection* p, CDataExchange* pDX)
@@ -844,7 +844,7 @@ internal partial class Module1
 
 	internal unsafe static int OnCloseRequest(CDlgMailBoxSelection* p, uint wp, int __unnamed001)
 	{
-		DestroyRegistrationDialog((CDialog*)p);
+		EndDialog((CDialog*)p);
 		return 1;
 	}
 
@@ -867,18 +867,18 @@ internal partial class Module1
 		// Every IMAP field follows the check state of this box.
 		if (SendMessageW(*(HWND__**)((byte*)p + 744), 240u, 0u, 0) != 0)
 		{
-			bwy(bcw((CWnd*)p, 1001), 1);
-			bwy(bcw((CWnd*)p, 1004), 1);
-			bwy(bcw((CWnd*)p, 1030), 1);
-			bwy(bcw((CWnd*)p, 1005), 1);
-			bwy(bcw((CWnd*)p, 1006), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1001), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1004), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1030), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1005), 1);
+			EnableWindow(GetDlgItem((CWnd*)p, 1006), 1);
 			return;
 		}
-		bwy(bcw((CWnd*)p, 1001), 0);
-		bwy(bcw((CWnd*)p, 1004), 0);
-		bwy(bcw((CWnd*)p, 1030), 0);
-		bwy(bcw((CWnd*)p, 1005), 0);
-		bwy(bcw((CWnd*)p, 1006), 0);
+		EnableWindow(GetDlgItem((CWnd*)p, 1001), 0);
+		EnableWindow(GetDlgItem((CWnd*)p, 1004), 0);
+		EnableWindow(GetDlgItem((CWnd*)p, 1030), 0);
+		EnableWindow(GetDlgItem((CWnd*)p, 1005), 0);
+		EnableWindow(GetDlgItem((CWnd*)p, 1006), 0);
 	}
 
 	internal unsafe static void SelectAllMailBoxes(CDlgMailBoxSelection* p)
@@ -894,7 +894,7 @@ internal partial class Module1
 		CDlgMailBoxSelection* ptr = (CDlgMailBoxSelection*)((byte*)p + 456);
 		while (true)
 		{
-			bzq((CListCtrl*)ptr, num, 1);
+			SetCheck((CListCtrl*)ptr, num, 1);
 			num++;
 			hWnd = *(HWND__**)((byte*)p + 488);
 			if (num >= SendMessageW(hWnd, 4100u, 0u, 0))
@@ -916,7 +916,7 @@ internal partial class Module1
 		CDlgMailBoxSelection* ptr = (CDlgMailBoxSelection*)((byte*)p + 456);
 		while (true)
 		{
-			bzq((CListCtrl*)ptr, num, 0);
+			SetCheck((CListCtrl*)ptr, num, 0);
 			num++;
 			hWnd = *(HWND__**)((byte*)p + 488);
 			if (num >= SendMessageW(hWnd, 4100u, 0u, 0))
@@ -953,7 +953,7 @@ internal partial class Module1
 
 	internal unsafe static CRuntimeClass* GetNewRegistrationUrlBaseClass()
 	{
-		return bgp();
+		return GetWndRuntimeClass();
 	}
 
 	internal unsafe static void DoDataExchange(CDlgNewRegistrationURL* p, CDataExchange* pDX)
@@ -985,7 +985,7 @@ internal partial class Module1
 
 	internal unsafe static CRuntimeClass* GetPleaseWaitBaseClass()
 	{
-		return bgp();
+		return GetWndRuntimeClass();
 	}
 
 	internal unsafe static void DoDataExchange(CDlgPleaseWaitDlg* p, CDataExchange* pDX)
@@ -1000,7 +1000,7 @@ internal partial class Module1
 
 	internal unsafe static int OnInitPleaseWaitDialog(CDlgPleaseWaitDlg* p)
 	{
-		bdb((CBCGPDialog*)p);
+		OnInitDialog((CBCGPDialog*)p);
 		// Timer 1 fires every 1000 ms and drives OnTimer.
 		SetTimer(*(HWND__**)((byte*)p + 32), 1u, 1000u, null);
 		*(int*)((byte*)p + 536) = 1;
@@ -1022,10 +1022,9 @@ internal partial class Module1
 
 	internal unsafe static void OnTimer(CDlgPleaseWaitDlg* p, uint nIDEvent)
 	{
-		// Each tick sends message 1029 to the child held at this offset and then calls cak on the
-		// dialog.
+		// Each tick sends message 1029 to the child held at this offset and then updates the dialog.
 		SendMessageW(*(HWND__**)((byte*)p + 480), 1029u, 0u, 0);
-		cak((CWnd*)p);
+		UpdateWindow((CWnd*)p);
 	}
 
 	internal unsafe static void AdjustLayout(CBCGPReportCtrlEX* p)
@@ -1068,12 +1067,12 @@ internal partial class Module1
 
 	internal unsafe static CRuntimeClass* GetGridCtrlExBaseClass()
 	{
-		return bgp();
+		return GetWndRuntimeClass();
 	}
 
 	internal unsafe static void DestroyReportCtrlEx(CBCGPReportCtrlEX* p)
 	{
-		cco((CBCGPReportCtrl*)p);
+		DestroyReportCtrl((CBCGPReportCtrl*)p);
 	}
 
 	internal unsafe static void RefreshGridCtrlEx(CBCGPGridCtrlEX* p)

@@ -249,7 +249,7 @@ internal partial class Module1
 		return dialogBaseMessageMap;
 	}
 
-	public static unsafe partial CRuntimeClass* bgp()
+	public static unsafe partial CRuntimeClass* GetWndRuntimeClass()
 	{
 		return wndClass;
 	}
@@ -272,27 +272,27 @@ internal partial class Module1
 	}
 
 	// CWnd::GetDlgItem.
-	internal unsafe static CWnd* bcw(CWnd* p, int nID)
+	internal unsafe static CWnd* GetDlgItem(CWnd* p, int nID)
 	{
 		HostWindow child = Host.Child(p, nID);
 		return child == null ? null : (CWnd*)child.Object;
 	}
 
 	// CWnd::EnableWindow.
-	internal unsafe static int bwy(CWnd* p, int bEnable)
+	internal unsafe static int EnableWindow(CWnd* p, int bEnable)
 	{
 		return EnableWindow(*(HWND__**)((byte*)p + 32), bEnable);
 	}
 
 	// CListCtrl::SetCheck.
-	internal unsafe static int bzq(CListCtrl* p, int nItem, int fCheck)
+	internal unsafe static int SetCheck(CListCtrl* p, int nItem, int fCheck)
 	{
 		Host.Window(p).ItemChecks[nItem] = fCheck;
 		return 1;
 	}
 
 	// CWnd::MoveWindow.
-	internal unsafe static void aob(CWnd* p, int x, int y, int nWidth, int nHeight, int bRepaint)
+	internal unsafe static void MoveWindow(CWnd* p, int x, int y, int nWidth, int nHeight, int bRepaint)
 	{
 		HostWindow window = Host.Window(p);
 		window.X = x;
@@ -306,7 +306,7 @@ internal partial class Module1
 	}
 
 	// CWnd::UpdateWindow.
-	internal unsafe static void cak(CWnd* p)
+	internal unsafe static void UpdateWindow(CWnd* p)
 	{
 		Host.Window(p).Repaints++;
 	}
@@ -317,26 +317,26 @@ internal partial class Module1
 	}
 
 	// CBCGPButton::IsChecked.
-	internal unsafe static int bca(CBCGPButton* p)
+	internal unsafe static int IsChecked(CBCGPButton* p)
 	{
 		return Host.Window(p).Check != 0 ? 1 : 0;
 	}
 
 	// CDC::FillSolidRect.
-	internal unsafe static void bcb(CDC* pDC, tagRECT* lpRect, uint clr)
+	internal unsafe static void FillSolidRect(CDC* pDC, tagRECT* lpRect, uint clr)
 	{
 		pDC->m_fillColour = clr;
 		pDC->m_fillRect = *lpRect;
 	}
 
 	// ATL string copy: p gets its own handle to t's text.
-	internal unsafe static void bgq(NativeValue* p, NativeValue* t)
+	internal unsafe static void CopyString(NativeValue* p, NativeValue* t)
 	{
 		Host.SetString(p, Host.GetString(t));
 	}
 
 	// ATL string release.
-	internal unsafe static void bgw(NativeValue* p)
+	internal unsafe static void ReleaseString(NativeValue* p)
 	{
 		if (*(int*)p != 0)
 		{
@@ -346,7 +346,7 @@ internal partial class Module1
 	}
 
 	// ATL string text pointer.
-	internal unsafe static char* bgv(AtlConstString* p)
+	internal unsafe static char* GetString(AtlConstString* p)
 	{
 		if (*(int*)p == 0)
 		{
@@ -356,7 +356,7 @@ internal partial class Module1
 	}
 
 	// ATL string ordinal compare.
-	internal unsafe static int bzf(NativeValue* p, char* psz)
+	internal unsafe static int Compare(NativeValue* p, char* psz)
 	{
 		return string.CompareOrdinal(Host.GetString(p), psz == null ? "" : new string(psz));
 	}
@@ -372,16 +372,16 @@ internal partial class Module1
 	}
 
 	// CDialog::OnInitDialog.
-	internal unsafe static int bdb(CBCGPDialog* p)
+	internal unsafe static int OnInitDialog(CBCGPDialog* p)
 	{
 		return 1;
 	}
 
-	public static unsafe partial void InitRegistrationDialog(CDialog* p0)
+	public static unsafe partial void OnInitDialog(CDialog* p0)
 	{
 	}
 
-	public static unsafe partial void DestroyRegistrationDialog(CDialog* p0)
+	public static unsafe partial void EndDialog(CDialog* p0)
 	{
 		DestroyWindow(*(HWND__**)((byte*)p0 + 32));
 	}
@@ -394,32 +394,32 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void bdd(CBCGPButton* p)
+	internal unsafe static void DestroyButton(CBCGPButton* p)
 	{
 		DestroyWindow(*(HWND__**)((byte*)p + 32));
 	}
 
-	internal unsafe static void bxw(CBCGPEdit* p)
+	internal unsafe static void DestroyEdit(CBCGPEdit* p)
 	{
 		DestroyWindow(*(HWND__**)((byte*)p + 32));
 	}
 
-	internal unsafe static void bwg(CBCGPProgressDlg* p)
+	internal unsafe static void DestroyProgressDlg(CBCGPProgressDlg* p)
 	{
 		DestroyWindow(*(HWND__**)((byte*)p + 32));
 	}
 
-	internal unsafe static void bdi(CWnd* p)
+	internal unsafe static void DestroyWnd(CWnd* p)
 	{
 		DestroyWindow(*(HWND__**)((byte*)p + 32));
 	}
 
-	internal unsafe static void cco(CBCGPReportCtrl* p)
+	internal unsafe static void DestroyReportCtrl(CBCGPReportCtrl* p)
 	{
 		DestroyWindow(*(HWND__**)((byte*)p + 32));
 	}
 
-	public static unsafe partial void InitListControl(CBCGPListCtrl* p0)
+	public static unsafe partial void DestroyListCtrl(CBCGPListCtrl* p0)
 	{
 		DestroyWindow(*(HWND__**)((byte*)p0 + 32));
 	}
@@ -428,7 +428,7 @@ internal partial class Module1
 	{
 	}
 
-	public static unsafe partial void ApplyVisualManagerSettings(CBCGPVisualManager2013* p0)
+	public static unsafe partial void DestroyVisualManager2013(CBCGPVisualManager2013* p0)
 	{
 	}
 
@@ -483,7 +483,7 @@ internal partial class Module1
 	}
 
 	// COleVariant::SetString.
-	internal unsafe static void bxr(COleVariant* p, char* lpszSrc)
+	internal unsafe static void SetString(COleVariant* p, char* lpszSrc)
 	{
 		VariantClear((tagVARIANT*)p);
 		*(short*)p = 8;

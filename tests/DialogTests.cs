@@ -213,7 +213,7 @@ public unsafe class DialogTests
 		Module1.DestroyExplorer((CExplorer1*)windows[3]);
 		Module1.DestroyProgressDlgEx((CBCGPProgressDlgEx*)windows[4]);
 		Module1.DestroyReportCtrlEx((CBCGPReportCtrlEX*)windows[5]);
-		Module1.InitListCtrlEx((CBCGPListCtrlEx*)windows[6]);
+		Module1.DestroyListCtrlEx((CBCGPListCtrlEx*)windows[6]);
 		foreach (byte* window in windows)
 		{
 			Assert.True(Host.Window(window).Destroyed);

@@ -16,7 +16,7 @@ internal struct NativeValue
 	[SpecialName]
 	public unsafe static void CopyFrom(NativeValue* p, NativeValue* t)
 	{
-		Module1.bgq(p, t);
+		Module1.CopyString(p, t);
 	}
 
 	/// <summary>
@@ -25,6 +25,6 @@ internal struct NativeValue
 	[SpecialName]
 	public unsafe static void DisposeNative(NativeValue* p)
 	{
-		Module1.bgw(p);
+		Module1.ReleaseString(p);
 	}
 }
