@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 // A string list: head at +4, tail at +8, count at +12, free nodes at +16, block chain at +20.
 [NativeCppClass]
 [StructLayout(LayoutKind.Sequential, Size = 28)]
-internal struct NodeList
+internal struct CStringList
 {
 	// A node: the next node at 0, its string at +8.
 	[NativeCppClass]
@@ -17,7 +17,7 @@ internal struct NodeList
 // The same list of plain values.
 [NativeCppClass]
 [StructLayout(LayoutKind.Sequential, Size = 28)]
-internal struct v
+internal struct CList
 {
 	[NativeCppClass]
 	[StructLayout(LayoutKind.Sequential, Size = 16)]

@@ -127,7 +127,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetMigrationMessageMap(CDlgPstTo365Migration* p)
 	{
-		return aun();
+		return migrationMessageMap;
 	}
 
 	internal unsafe static void ResetComboItem(CBCGPGridItemExCombo* p)
@@ -137,7 +137,7 @@ internal partial class Module1
 
 	internal unsafe static void CleanupMigrationDialog(CDlgPstTo365Migration* p)
 	{
-		avj(p);
+		DestroyDialog(p);
 	}
 
 	internal unsafe static int PreTranslateMigrationMessage(CDlgPstTo365Migration* p, tagMSG* pMsg)
@@ -248,7 +248,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetWelcomeMessageMap(CDlgPstTo365WelcomeScreen* p)
 	{
-		return awr();
+		return welcomeMessageMap;
 	}
 
 	internal unsafe static int PreTranslateWelcomeMessage(CDlgPstTo365WelcomeScreen* p, tagMSG* pMsg)
@@ -264,7 +264,7 @@ internal partial class Module1
 	internal unsafe static void ResetWelcomeState(CDlgPstTo365WelcomeScreen* p)
 	{
 		// Passes the pointer stored at offset 4408 of the welcome screen, not the dialog itself.
-		avj(*(void**)((nint)p + 4408));
+		DestroyDialog(*(void**)((nint)p + 4408));
 	}
 
 	internal unsafe static CRuntimeClass* GetRecoveryRuntimeClass()
@@ -288,7 +288,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetRecoveryMessageMap(CDlgRecoveryProgress* p)
 	{
-		return axl();
+		return recoveryMessageMap;
 	}
 
 	internal unsafe static int PreTranslateRecoveryMessage(CDlgRecoveryProgress* p, tagMSG* pMsg)
@@ -304,19 +304,19 @@ internal partial class Module1
 	internal unsafe static void InitRecoveryList(CDlgRecoveryProgress* p)
 	{
 		// Sets up the list control held at offset 448 with the arguments 1 and 44.
-		axv(p, (CListCtrl*)((nint)p + 448), 1, 44);
+		SetListColumnWidth(p, (CListCtrl*)((nint)p + 448), 1, 44);
 	}
 
 	internal unsafe static void ResetPasswordAppState(CKernelForPstPasswordApp* p)
 	{
-		arl((NodeList*)((nint)p + 748));
+		DestroyStringList((CStringList*)((nint)p + 748));
 		// Walks the node chain to its end and then clears the head, tail, count and free-list
 		// fields before freeing the block storage. Order matters because FreePlex must get the
 		// pointer before it is zeroed.
-		v.CNode* pNode = *(v.CNode**)((nint)p + 776 + 4);
+		CList.CNode* pNode = *(CList.CNode**)((nint)p + 776 + 4);
 		while (pNode != null)
 		{
-			pNode = *(v.CNode**)pNode;
+			pNode = *(CList.CNode**)pNode;
 		}
 		*(int*)((nint)p + 776 + 12) = 0;
 		*(int*)((nint)p + 776 + 16) = 0;
@@ -327,11 +327,11 @@ internal partial class Module1
 		FreePlex(*(CPlex**)((nint)p + 776 + 20));
 		*(int*)((nint)p + 776 + 20) = 0;
 		// The second list at offset 804/832 is reset in the same steps as the first.
-		arl((NodeList*)((nint)p + 804));
-		v.CNode* pNode2 = *(v.CNode**)((nint)p + 832 + 4);
+		DestroyStringList((CStringList*)((nint)p + 804));
+		CList.CNode* pNode2 = *(CList.CNode**)((nint)p + 832 + 4);
 		while (pNode2 != null)
 		{
-			pNode2 = *(v.CNode**)pNode2;
+			pNode2 = *(CList.CNode**)pNode2;
 		}
 		*(int*)((nint)p + 832 + 12) = 0;
 		*(int*)((nint)p + 832 + 16) = 0;
@@ -379,7 +379,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetSourceTargetMessageMap(CDlgSourceTargetMapping* p)
 	{
-		return ayl();
+		return sourceTargetMessageMap;
 	}
 
 	internal unsafe static void ResetComboItemEx(CBCGPGridItemExCombo1* p)
@@ -414,7 +414,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetRegistrationMessageMap(CNewRegistrationOnline* p)
 	{
-		return azy();
+		return registrationMessageMap;
 	}
 
 	internal unsafe static int PreTranslateRegistrationMessage(CNewRegistrationOnline* p, tagMSG* pMsg)
@@ -449,17 +449,17 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void RegisterCleanupOne()
 	{
-		_atexit_m((delegate*<void>)(&bal));
+		_atexit_m((delegate*<void>)(&DestroyTheApp));
 	}
 
 	internal unsafe static void RegisterCleanupTwo()
 	{
-		_atexit_m((delegate*<void>)(&bap));
+		_atexit_m((delegate*<void>)(&DestroyAsposeRoot));
 	}
 
 	internal unsafe static void RegisterCleanupThree()
 	{
-		_atexit_m((delegate*<void>)(&bar));
+		_atexit_m((delegate*<void>)(&DestroyVisualManager));
 	}
 
 	internal unsafe static void DestroyCaptionIconVisualManager(CVisualManager2013WithCaptionIcon* p)
@@ -484,34 +484,34 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static void bal()
+	internal unsafe static void DestroyTheApp()
 	{
 		ResetPasswordAppState(theApp);
 	}
 
-	internal unsafe static void bap()
+	internal unsafe static void DestroyAsposeRoot()
 	{
 		GetAsposeManager(asposeRoot).UnInitlizeClass();
 		FreeHandleRef(asposeRoot);
 	}
 
-	internal unsafe static void bar()
+	internal unsafe static void DestroyVisualManager()
 	{
 		DestroyCaptionIconVisualManager(visualManager);
 	}
 
-	internal unsafe static void arl(NodeList* p)
+	internal unsafe static void DestroyStringList(CStringList* p)
 	{
 		RemoveAll(p);
 	}
 
-	internal unsafe static void axv(CDlgRecoveryProgress* p, CListCtrl* pList, int nCol, int cx)
+	internal unsafe static void SetListColumnWidth(CDlgRecoveryProgress* p, CListCtrl* pList, int nCol, int cx)
 	{
 		// LVM_SETCOLUMNWIDTH
 		SendMessageW(*(HWND__**)((nint)pList + 32), 4126u, (uint)nCol, cx);
 	}
 
-	internal unsafe static void avj(void* p)
+	internal unsafe static void DestroyDialog(void* p)
 	{
 		if (p != null)
 		{
@@ -535,54 +535,4 @@ internal partial class Module1
 	internal unsafe static AFX_MSGMAP* mailBoxMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
 	internal unsafe static AFX_MSGMAP* registrationUrlMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
 	internal unsafe static AFX_MSGMAP* pleaseWaitMessageMap = NewMessageMap((delegate*<AFX_MSGMAP*>)&GetDialogBaseMessageMap);
-
-	internal unsafe static AFX_MSGMAP* aun()
-	{
-		return migrationMessageMap;
-	}
-
-	internal unsafe static AFX_MSGMAP* awr()
-	{
-		return welcomeMessageMap;
-	}
-
-	internal unsafe static AFX_MSGMAP* axl()
-	{
-		return recoveryMessageMap;
-	}
-
-	internal unsafe static AFX_MSGMAP* azy()
-	{
-		return registrationMessageMap;
-	}
-
-	internal unsafe static AFX_MSGMAP* ayl()
-	{
-		return sourceTargetMessageMap;
-	}
-
-	internal unsafe static AFX_MSGMAP* apd()
-	{
-		return filtersMessageMap;
-	}
-
-	internal unsafe static AFX_MSGMAP* aru()
-	{
-		return aboutMessageMap;
-	}
-
-	internal unsafe static AFX_MSGMAP* asn()
-	{
-		return mailBoxMessageMap;
-	}
-
-	internal unsafe static AFX_MSGMAP* ati()
-	{
-		return registrationUrlMessageMap;
-	}
-
-	internal unsafe static AFX_MSGMAP* atv()
-	{
-		return pleaseWaitMessageMap;
-	}
 }

@@ -453,7 +453,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetMessageMap(CDlg365Filters* p)
 	{
-		return apd();
+		return filtersMessageMap;
 	}
 
 	internal unsafe static void DestroyProgressDlgEx(CBCGPProgressDlgEx* p)
@@ -591,7 +591,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool StringNotEquals(NativeValue* str1, char* psz2)
+	internal unsafe static bool StringNotEquals(CStringT* str1, char* psz2)
 	{
 		return Compare(str1, psz2) != 0;
 	}
@@ -734,38 +734,38 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool StringEquals(NativeValue* str1, NativeValue* str2)
+	internal unsafe static bool StringEquals(CStringT* str1, CStringT* str2)
 	{
-		return Compare(str1, GetString((AtlConstString*)str2)) == 0;
+		return Compare(str1, GetString((CSimpleStringT*)str2)) == 0;
 	}
 
-	internal unsafe static NativeValue* GetNext(NodeList* p, __POSITION** rPosition)
+	internal unsafe static CStringT* GetNext(CStringList* p, __POSITION** rPosition)
 	{
 		// The caller's position moves on to the next node. The value sits 8 bytes into the node,
 		// after the link fields.
-		NodeList.CNode* ptr = *(NodeList.CNode**)rPosition;
-		*(NodeList.CNode**)rPosition = *(NodeList.CNode**)ptr;
-		return (NativeValue*)((byte*)ptr + 8);
+		CStringList.CNode* ptr = *(CStringList.CNode**)rPosition;
+		*(CStringList.CNode**)rPosition = *(CStringList.CNode**)ptr;
+		return (CStringT*)((byte*)ptr + 8);
 	}
 
-	internal unsafe static __POSITION* GetHeadPosition(NodeList* p)
+	internal unsafe static __POSITION* GetHeadPosition(CStringList* p)
 	{
 		return *(__POSITION**)((byte*)p + 4);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool StringEquals(NativeValue* str1, char* psz2)
+	internal unsafe static bool StringEquals(CStringT* str1, char* psz2)
 	{
 		return Compare(str1, psz2) == 0;
 	}
 
-	internal unsafe static void RemoveAll(NodeList* p)
+	internal unsafe static void RemoveAll(CStringList* p)
 	{
 		// Each node's string is released first. The counts, head and tail are then cleared, and
 		// the block chain is freed last, because the nodes live inside those blocks.
-		for (NodeList.CNode* ptr = *(NodeList.CNode**)((byte*)p + 4); ptr != null; ptr = *(NodeList.CNode**)ptr)
+		for (CStringList.CNode* ptr = *(CStringList.CNode**)((byte*)p + 4); ptr != null; ptr = *(CStringList.CNode**)ptr)
 		{
-			ReleaseString((NativeValue*)((byte*)ptr + 8));
+			ReleaseString((CStringT*)((byte*)ptr + 8));
 		}
 		*(int*)((byte*)p + 12) = 0;
 		*(int*)((byte*)p + 16) = 0;
@@ -800,7 +800,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetMessageMap(CDlgAbout365* p)
 	{
-		return aru();
+		return aboutMessageMap;
 	}
 
 	internal unsafe static void HandleAboutEvent(CDlgAbout365* p)
@@ -839,7 +839,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetMessageMap(CDlgMailBoxSelection* p)
 	{
-		return asn();
+		return mailBoxMessageMap;
 	}
 
 	internal unsafe static int OnCloseRequest(CDlgMailBoxSelection* p, uint wp, int __unnamed001)
@@ -965,7 +965,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetMessageMap(CDlgNewRegistrationURL* p)
 	{
-		return ati();
+		return registrationUrlMessageMap;
 	}
 
 	/// <summary>
@@ -995,7 +995,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* GetMessageMap(CDlgPleaseWaitDlg* p)
 	{
-		return atv();
+		return pleaseWaitMessageMap;
 	}
 
 	internal unsafe static int OnInitPleaseWaitDialog(CDlgPleaseWaitDlg* p)

@@ -115,7 +115,7 @@ internal struct __POSITION
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct AtlConstString
+internal struct CSimpleStringT
 {
 }
 
@@ -330,13 +330,13 @@ internal partial class Module1
 	}
 
 	// ATL string copy: p gets its own handle to t's text.
-	internal unsafe static void CopyString(NativeValue* p, NativeValue* t)
+	internal unsafe static void CopyString(CStringT* p, CStringT* t)
 	{
 		Host.SetString(p, Host.GetString(t));
 	}
 
 	// ATL string release.
-	internal unsafe static void ReleaseString(NativeValue* p)
+	internal unsafe static void ReleaseString(CStringT* p)
 	{
 		if (*(int*)p != 0)
 		{
@@ -346,7 +346,7 @@ internal partial class Module1
 	}
 
 	// ATL string text pointer.
-	internal unsafe static char* GetString(AtlConstString* p)
+	internal unsafe static char* GetString(CSimpleStringT* p)
 	{
 		if (*(int*)p == 0)
 		{
@@ -356,7 +356,7 @@ internal partial class Module1
 	}
 
 	// ATL string ordinal compare.
-	internal unsafe static int Compare(NativeValue* p, char* psz)
+	internal unsafe static int Compare(CStringT* p, char* psz)
 	{
 		return string.CompareOrdinal(Host.GetString(p), psz == null ? "" : new string(psz));
 	}

@@ -105,12 +105,12 @@ internal unsafe static class Host
 	}
 
 	// Puts a copy of text in the 4 bytes of an ATL string: a pinned handle to it.
-	internal static void SetString(NativeValue* p, string text)
+	internal static void SetString(CStringT* p, string text)
 	{
 		*(int*)p = (int)GCHandle.ToIntPtr(GCHandle.Alloc(text, GCHandleType.Pinned));
 	}
 
-	internal static string GetString(NativeValue* p)
+	internal static string GetString(CStringT* p)
 	{
 		return *(int*)p == 0 ? "" : (string)GCHandle.FromIntPtr(new IntPtr(*(int*)p)).Target;
 	}
@@ -118,14 +118,14 @@ internal unsafe static class Host
 	// Lays out a string list as the native side does: its nodes in one block, each linked to the
 	// next, the head at +4, the count at +12 and the block's number at +20. On 64-bit the head's
 	// upper half takes the place of the tail at +8.
-	internal static void FillList(NodeList* list, params string[] items)
+	internal static void FillList(CStringList* list, params string[] items)
 	{
-		int size = sizeof(NodeList.CNode);
+		int size = sizeof(CStringList.CNode);
 		byte* block = (byte*)Module1.AllocObject(size * items.Length);
 		for (int i = 0; i < items.Length; i++)
 		{
 			*(byte**)(block + i * size) = i + 1 < items.Length ? block + (i + 1) * size : null;
-			SetString((NativeValue*)(block + i * size + 8), items[i]);
+			SetString((CStringT*)(block + i * size + 8), items[i]);
 		}
 		*(byte**)((byte*)list + 4) = block;
 		*(int*)((byte*)list + 12) = items.Length;

@@ -88,7 +88,7 @@ public unsafe class DataTests
 	[Fact]
 	public void StringLists()
 	{
-		NodeList* list = (NodeList*)Module1.AllocObject(sizeof(NodeList));
+		CStringList* list = (CStringList*)Module1.AllocObject(sizeof(CStringList));
 		Host.FillList(list, "a", "b", "c");
 		__POSITION* position = Module1.GetHeadPosition(list);
 		string walked = "";
@@ -98,9 +98,9 @@ public unsafe class DataTests
 		}
 		Assert.Equal("abc", walked);
 
-		NativeValue* first = (NativeValue*)((byte*)Module1.GetHeadPosition(list) + 8);
-		NativeValue copy;
-		NativeValue.CopyFrom(&copy, first);
+		CStringT* first = (CStringT*)((byte*)Module1.GetHeadPosition(list) + 8);
+		CStringT copy;
+		CStringT.CopyFrom(&copy, first);
 		Assert.True(Module1.StringEquals(first, &copy));
 		fixed (char* a = "a", b = "b")
 		{
@@ -109,7 +109,7 @@ public unsafe class DataTests
 			Assert.True(Module1.StringNotEquals(&copy, b));
 			Assert.False(Module1.StringNotEquals(&copy, a));
 		}
-		NativeValue.DisposeNative(&copy);
+		CStringT.DisposeNative(&copy);
 		Assert.Equal(0, *(int*)&copy);
 
 		int block = *(int*)((byte*)list + 20);
@@ -120,7 +120,7 @@ public unsafe class DataTests
 		CKernelForPstPasswordApp* app = (CKernelForPstPasswordApp*)Module1.AllocObject(sizeof(CKernelForPstPasswordApp));
 		foreach (int offset in new[] { 748, 776, 804, 832 })
 		{
-			Host.FillList((NodeList*)((byte*)app + offset), "x", "y");
+			Host.FillList((CStringList*)((byte*)app + offset), "x", "y");
 		}
 		Module1.ResetPasswordAppState(app);
 		foreach (int offset in new[] { 748, 776, 804, 832 })

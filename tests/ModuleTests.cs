@@ -14,7 +14,7 @@ public unsafe class ModuleTests
 		// Loaded: the lock is held and the process exit list holds the three cleanups.
 		Assert.NotNull(Module1.GetLockObject());
 		Assert.Equal(3, (void**)Module1.__onexitend_m - (void**)Module1.__onexitbegin_m);
-		NodeList* list = (NodeList*)((byte*)Module1.theApp + 804);
+		CStringList* list = (CStringList*)((byte*)Module1.theApp + 804);
 		Host.FillList(list, "inbox");
 		CCommonAsposeManager manager = Module1.GetAsposeManager(Module1.asposeRoot);
 		manager.m_credentials = new NetworkCredential();

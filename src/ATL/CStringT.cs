@@ -8,13 +8,13 @@ namespace ATL;
 [Microsoft.VisualC.MiscellaneousBits(64)]
 [DebugInfoInPDB]
 [StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct NativeValue
+internal struct CStringT
 {
 	/// <summary>
 	/// Copies the native value from t into p through the native helper.
 	/// </summary>
 	[SpecialName]
-	public unsafe static void CopyFrom(NativeValue* p, NativeValue* t)
+	public unsafe static void CopyFrom(CStringT* p, CStringT* t)
 	{
 		Module1.CopyString(p, t);
 	}
@@ -23,7 +23,7 @@ internal struct NativeValue
 	/// Releases the native resources held by p.
 	/// </summary>
 	[SpecialName]
-	public unsafe static void DisposeNative(NativeValue* p)
+	public unsafe static void DisposeNative(CStringT* p)
 	{
 		Module1.ReleaseString(p);
 	}
