@@ -10,11 +10,11 @@ internal partial class Module1
 {
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial int PreTranslateDialogMessage(CBCGPDialog* p0, tagMSG* p1);
+	public static unsafe partial int PreTranslateDialogMessage(CBCGPDialog* p, tagMSG* pMsg);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void DDX_Control(CDataExchange* p0, int p1, CWnd* p2);
+	public static unsafe partial void DDX_Control(CDataExchange* pDX, int nIDC, CWnd* rControl);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
@@ -22,35 +22,35 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void PrepareGridLayout(CBCGPGridCtrl* p0);
+	public static unsafe partial void PrepareGridLayout(CBCGPGridCtrl* p);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void OnInitDialog(CDialog* p0);
+	public static unsafe partial void OnInitDialog(CDialog* p);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public static partial void _com_issue_error(int p0);
+	public static partial void _com_issue_error(int hr);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void RefreshGridCtrl(CBCGPGridCtrl* p0);
+	public static unsafe partial void RefreshGridCtrl(CBCGPGridCtrl* p);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void WriteArchiveBytes(CArchive* p0, void* p1, uint p2);
+	public static unsafe partial void WriteArchiveBytes(CArchive* ar, void* lpBuf, uint nMax);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial uint ReadArchiveBytes(CArchive* p0, void* p1, uint p2);
+	public static unsafe partial uint ReadArchiveBytes(CArchive* ar, void* lpBuf, uint nMax);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void AfxThrowArchiveException(int p0, char* p1);
+	public static unsafe partial void AfxThrowArchiveException(int cause, char* lpszArchiveName);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void FreePlex(CPlex* p0);
+	public static unsafe partial void FreePlex(CPlex* p);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
@@ -58,27 +58,27 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void EndDialog(CDialog* p0);
+	public static unsafe partial void EndDialog(CDialog* p);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void DestroyListCtrl(CBCGPListCtrl* p0);
+	public static unsafe partial void DestroyListCtrl(CBCGPListCtrl* p);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void OnSysCommandHandler(CBCGPDialog* p0, uint p1, int p2);
+	public static unsafe partial void OnSysCommandHandler(CBCGPDialog* p, uint nID, int lParam);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial int OnCreateDialog(CBCGPDialog* p0, tagCREATESTRUCTW* p1);
+	public static unsafe partial int OnCreateDialog(CBCGPDialog* p, tagCREATESTRUCTW* lpCreateStruct);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial char* SysAllocString(char* p0);
+	public static unsafe partial char* SysAllocString(char* psz);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void ResetGridItem(CBCGPGridItem* p0);
+	public static unsafe partial void ResetGridItem(CBCGPGridItem* p);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
@@ -90,7 +90,7 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static unsafe partial void DestroyVisualManager2013(CBCGPVisualManager2013* p0);
+	public static unsafe partial void DestroyVisualManager2013(CBCGPVisualManager2013* p);
 
 	/// <summary>
 	/// Ties each resource control id to the member window at a fixed byte offset inside the dialog
@@ -519,9 +519,9 @@ internal partial class Module1
 		}
 	}
 
-	public static partial void _com_issue_error(int p0)
+	public static partial void _com_issue_error(int hr)
 	{
-		ThrowComError(p0);
+		ThrowComError(hr);
 	}
 
 	// Each dialog's own message map, linked to the dialog base's.

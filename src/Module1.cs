@@ -842,7 +842,7 @@ internal partial class Module1
 		return mailBoxMessageMap;
 	}
 
-	internal unsafe static int OnCloseRequest(CDlgMailBoxSelection* p, uint wp, int __unnamed001)
+	internal unsafe static int OnCloseRequest(CDlgMailBoxSelection* p, uint wParam, int lParam)
 	{
 		EndDialog((CDialog*)p);
 		return 1;

@@ -264,11 +264,11 @@ internal partial class Module1
 		return visualManagerClass;
 	}
 
-	public static unsafe partial void DDX_Control(CDataExchange* p0, int p1, CWnd* p2)
+	public static unsafe partial void DDX_Control(CDataExchange* pDX, int nIDC, CWnd* rControl)
 	{
-		HostWindow child = Host.Child(p0->m_pDlgWnd, p1);
-		*(HWND__**)((byte*)p2 + 32) = (HWND__*)Host.Windows.IndexOf(child);
-		child.Object = (byte*)p2;
+		HostWindow child = Host.Child(pDX->m_pDlgWnd, nIDC);
+		*(HWND__**)((byte*)rControl + 32) = (HWND__*)Host.Windows.IndexOf(child);
+		child.Object = (byte*)rControl;
 	}
 
 	// CWnd::GetDlgItem.
@@ -311,9 +311,9 @@ internal partial class Module1
 		Host.Window(p).Repaints++;
 	}
 
-	public static unsafe partial void RefreshGridCtrl(CBCGPGridCtrl* p0)
+	public static unsafe partial void RefreshGridCtrl(CBCGPGridCtrl* p)
 	{
-		Host.Window(p0).Repaints++;
+		Host.Window(p).Repaints++;
 	}
 
 	// CBCGPButton::IsChecked.
@@ -361,12 +361,12 @@ internal partial class Module1
 		return string.CompareOrdinal(Host.GetString(p), psz == null ? "" : new string(psz));
 	}
 
-	public static unsafe partial int PreTranslateDialogMessage(CBCGPDialog* p0, tagMSG* p1)
+	public static unsafe partial int PreTranslateDialogMessage(CBCGPDialog* p, tagMSG* pMsg)
 	{
 		return 0;
 	}
 
-	public static unsafe partial int OnCreateDialog(CBCGPDialog* p0, tagCREATESTRUCTW* p1)
+	public static unsafe partial int OnCreateDialog(CBCGPDialog* p, tagCREATESTRUCTW* lpCreateStruct)
 	{
 		return 0;
 	}
@@ -377,20 +377,20 @@ internal partial class Module1
 		return 1;
 	}
 
-	public static unsafe partial void OnInitDialog(CDialog* p0)
+	public static unsafe partial void OnInitDialog(CDialog* p)
 	{
 	}
 
-	public static unsafe partial void EndDialog(CDialog* p0)
+	public static unsafe partial void EndDialog(CDialog* p)
 	{
-		DestroyWindow(*(HWND__**)((byte*)p0 + 32));
+		DestroyWindow(*(HWND__**)((byte*)p + 32));
 	}
 
-	public static unsafe partial void OnSysCommandHandler(CBCGPDialog* p0, uint p1, int p2)
+	public static unsafe partial void OnSysCommandHandler(CBCGPDialog* p, uint nID, int lParam)
 	{
-		if (p1 == 0xF060)
+		if (nID == 0xF060)
 		{
-			DestroyWindow(*(HWND__**)((byte*)p0 + 32));
+			DestroyWindow(*(HWND__**)((byte*)p + 32));
 		}
 	}
 
@@ -419,42 +419,42 @@ internal partial class Module1
 		DestroyWindow(*(HWND__**)((byte*)p + 32));
 	}
 
-	public static unsafe partial void DestroyListCtrl(CBCGPListCtrl* p0)
+	public static unsafe partial void DestroyListCtrl(CBCGPListCtrl* p)
 	{
-		DestroyWindow(*(HWND__**)((byte*)p0 + 32));
+		DestroyWindow(*(HWND__**)((byte*)p + 32));
 	}
 
-	public static unsafe partial void ResetGridItem(CBCGPGridItem* p0)
-	{
-	}
-
-	public static unsafe partial void DestroyVisualManager2013(CBCGPVisualManager2013* p0)
+	public static unsafe partial void ResetGridItem(CBCGPGridItem* p)
 	{
 	}
 
-	public static unsafe partial void PrepareGridLayout(CBCGPGridCtrl* p0)
+	public static unsafe partial void DestroyVisualManager2013(CBCGPVisualManager2013* p)
 	{
 	}
 
-	public static unsafe partial void WriteArchiveBytes(CArchive* p0, void* p1, uint p2)
+	public static unsafe partial void PrepareGridLayout(CBCGPGridCtrl* p)
 	{
-		IntPtr size = (IntPtr)(p0->m_nLength + p2);
-		p0->m_lpBuf = (byte*)(p0->m_lpBuf == null ? Marshal.AllocHGlobal(size) : Marshal.ReAllocHGlobal((IntPtr)p0->m_lpBuf, size));
-		Buffer.MemoryCopy(p1, p0->m_lpBuf + p0->m_nLength, p2, p2);
-		p0->m_nLength += (int)p2;
 	}
 
-	public static unsafe partial uint ReadArchiveBytes(CArchive* p0, void* p1, uint p2)
+	public static unsafe partial void WriteArchiveBytes(CArchive* ar, void* lpBuf, uint nMax)
 	{
-		uint count = Math.Min(p2, (uint)(p0->m_nLength - p0->m_nPosition));
-		Buffer.MemoryCopy(p0->m_lpBuf + p0->m_nPosition, p1, p2, count);
-		p0->m_nPosition += (int)count;
+		IntPtr size = (IntPtr)(ar->m_nLength + nMax);
+		ar->m_lpBuf = (byte*)(ar->m_lpBuf == null ? Marshal.AllocHGlobal(size) : Marshal.ReAllocHGlobal((IntPtr)ar->m_lpBuf, size));
+		Buffer.MemoryCopy(lpBuf, ar->m_lpBuf + ar->m_nLength, nMax, nMax);
+		ar->m_nLength += (int)nMax;
+	}
+
+	public static unsafe partial uint ReadArchiveBytes(CArchive* ar, void* lpBuf, uint nMax)
+	{
+		uint count = Math.Min(nMax, (uint)(ar->m_nLength - ar->m_nPosition));
+		Buffer.MemoryCopy(ar->m_lpBuf + ar->m_nPosition, lpBuf, nMax, count);
+		ar->m_nPosition += (int)count;
 		return count;
 	}
 
-	public static unsafe partial void AfxThrowArchiveException(int p0, char* p1)
+	public static unsafe partial void AfxThrowArchiveException(int cause, char* lpszArchiveName)
 	{
-		throw new CArchiveException(p0);
+		throw new CArchiveException(cause);
 	}
 
 	public static partial void AfxThrowInvalidArgException()
@@ -473,12 +473,12 @@ internal partial class Module1
 	}
 
 	// Frees the list block that the value names.
-	public static unsafe partial void FreePlex(CPlex* p0)
+	public static unsafe partial void FreePlex(CPlex* p)
 	{
-		if (p0 != null)
+		if (p != null)
 		{
-			delete((void*)Host.Blocks[(int)p0]);
-			Host.Blocks[(int)p0] = IntPtr.Zero;
+			delete((void*)Host.Blocks[(int)p]);
+			Host.Blocks[(int)p] = IntPtr.Zero;
 		}
 	}
 

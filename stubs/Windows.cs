@@ -205,9 +205,9 @@ internal partial class Module1
 		return (uint)text.Length;
 	}
 
-	public static unsafe partial char* SysAllocString(char* p0)
+	public static unsafe partial char* SysAllocString(char* psz)
 	{
-		return p0 == null ? null : (char*)Marshal.StringToBSTR(new string(p0));
+		return psz == null ? null : (char*)Marshal.StringToBSTR(new string(psz));
 	}
 
 	internal unsafe static void SysFreeString(char* bstrString)
