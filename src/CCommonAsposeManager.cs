@@ -15,7 +15,7 @@ internal class CCommonAsposeManager
 	{
 		try
 		{
-			((global::System.IDisposable)m_pStorage).Dispose();
+			m_pStorage.Dispose();
 			m_pStorage = null;
 		}
 		catch
@@ -23,8 +23,7 @@ internal class CCommonAsposeManager
 		}
 		try
 		{
-			object credentials = m_credentials;
-			(credentials as IDisposable)?.Dispose();
+			(m_credentials as IDisposable)?.Dispose();
 			m_credentials = null;
 		}
 		catch
@@ -32,8 +31,7 @@ internal class CCommonAsposeManager
 		}
 		try
 		{
-			object client = m_client;
-			((IDisposable)client)?.Dispose();
+			m_client?.Dispose();
 			m_client = null;
 		}
 		catch
@@ -41,8 +39,7 @@ internal class CCommonAsposeManager
 		}
 		try
 		{
-			object mailboxInfo = m_mailboxInfo;
-			(mailboxInfo as IDisposable)?.Dispose();
+			(m_mailboxInfo as IDisposable)?.Dispose();
 			m_mailboxInfo = null;
 		}
 		catch
