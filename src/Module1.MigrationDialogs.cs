@@ -142,11 +142,11 @@ internal partial class Module1
 
 	internal unsafe static int PreTranslateMigrationMessage(CDlgPstTo365Migration* p, tagMSG* pMsg)
 	{
-		// Reads the message id at byte offset 8 of the MSG record. Values 27 and 13 are returned
+		// Reads wParam at byte offset 8 of the MSG record. Values 27 and 13 are returned
 		// as handled (1) before the base dialog sees them, so they never reach the dialog's
 		// default processing.
-		uint num = (uint)(*(int*)((nint)pMsg + 8));
-		if (num == 27u || num == 13u)
+		int key = *(int*)((nint)pMsg + 8);
+		if (key == 27 || key == 13)
 		{
 			return 1;
 		}
@@ -157,12 +157,12 @@ internal partial class Module1
 	{
 		// Returns -1 on failure. On success ~(-1) gives 0, which tells the framework to go on
 		// creating the window.
-		int num = -1;
+		int result = -1;
 		if (OnCreateDialog((CBCGPDialog*)p, lpCreateStruct) != -1)
 		{
-			num = ~num;
+			result = ~result;
 		}
-		return num;
+		return result;
 	}
 
 	internal unsafe static void OnSysCommandMigration(CDlgPstTo365Migration* p, uint nID, int lParam)
@@ -183,37 +183,37 @@ internal partial class Module1
 		// layouts match.
 		if ((*(int*)((nint)ar + 24) & 1) == 0)
 		{
-			uint num = (uint)nCount;
-			CBCGPGridItem** ptr = pElements;
-			while (num > 0u)
+			uint remaining = (uint)nCount;
+			CBCGPGridItem** cursor = pElements;
+			while (remaining > 0u)
 			{
 				// Each chunk is capped at 536870911 elements so that the byte count (count times
 				// the pointer size) still fits in a uint. For example, 600000000 items go out as
 				// 536870911 and then 63129089.
-				uint num2 = (num < 536870911u) ? num : 536870911u;
-				WriteArchiveBytes(ar, ptr, num2 * (uint)sizeof(CBCGPGridItem*));
-				num -= num2;
+				uint chunk = (remaining < 536870911u) ? remaining : 536870911u;
+				WriteArchiveBytes(ar, cursor, chunk * (uint)sizeof(CBCGPGridItem*));
+				remaining -= chunk;
 				// Advances by bytes rather than elements, matching the size passed to the write.
-				ptr = (CBCGPGridItem**)((byte*)ptr + num2 * (uint)sizeof(CBCGPGridItem*));
+				cursor = (CBCGPGridItem**)((byte*)cursor + chunk * (uint)sizeof(CBCGPGridItem*));
 			}
 		}
 		else
 		{
-			uint num3 = (uint)nCount;
-			CBCGPGridItem** ptr2 = pElements;
-			while (num3 > 0u)
+			uint remaining = (uint)nCount;
+			CBCGPGridItem** cursor = pElements;
+			while (remaining > 0u)
 			{
-				uint num4 = (num3 < 536870911u) ? num3 : 536870911u;
-				uint num5 = num4 * (uint)sizeof(CBCGPGridItem*);
+				uint chunk = (remaining < 536870911u) ? remaining : 536870911u;
+				uint chunkBytes = chunk * (uint)sizeof(CBCGPGridItem*);
 				// A short read means the archive ended early. Exception code 3 is raised, and the
 				// loop is never left with a partly filled chunk treated as complete.
-				if (ReadArchiveBytes(ar, ptr2, num5) != num5)
+				if (ReadArchiveBytes(ar, cursor, chunkBytes) != chunkBytes)
 				{
-					AfxThrowArchiveException(3, (char*)null);
+					AfxThrowArchiveException(3, null);
 					break;
 				}
-				num3 -= num4;
-				ptr2 = (CBCGPGridItem**)((byte*)ptr2 + num5);
+				remaining -= chunk;
+				cursor = (CBCGPGridItem**)((byte*)cursor + chunkBytes);
 			}
 		}
 	}
@@ -221,11 +221,11 @@ internal partial class Module1
 	internal unsafe static _variant_t* SetVariantFromString(_variant_t* p, char* pSrc)
 	{
 		*(short*)p = 8;
-		char* ptr = SysAllocString(pSrc);
-		*(char**)((nint)p + 8) = ptr;
+		char* bstr = SysAllocString(pSrc);
+		*(char**)((nint)p + 8) = bstr;
 		// A null result is treated as failure only when a source string was given. A null source
 		// gives a null string without raising the error.
-		if (ptr == null && pSrc != null)
+		if (bstr == null && pSrc != null)
 		{
 			// Raises the stored HRESULT through the COM error path instead of returning a variant
 			// that holds no string.
@@ -253,8 +253,8 @@ internal partial class Module1
 
 	internal unsafe static int PreTranslateWelcomeMessage(CDlgPstTo365WelcomeScreen* p, tagMSG* pMsg)
 	{
-		uint num = (uint)(*(int*)((nint)pMsg + 8));
-		if (num == 27u || num == 13u)
+		int key = *(int*)((nint)pMsg + 8);
+		if (key == 27 || key == 13)
 		{
 			return 1;
 		}
@@ -293,8 +293,8 @@ internal partial class Module1
 
 	internal unsafe static int PreTranslateRecoveryMessage(CDlgRecoveryProgress* p, tagMSG* pMsg)
 	{
-		uint num = (uint)(*(int*)((nint)pMsg + 8));
-		if (num == 27u || num == 13u)
+		int key = *(int*)((nint)pMsg + 8);
+		if (key == 27 || key == 13)
 		{
 			return 1;
 		}
@@ -419,8 +419,8 @@ internal partial class Module1
 
 	internal unsafe static int PreTranslateRegistrationMessage(CNewRegistrationOnline* p, tagMSG* pMsg)
 	{
-		uint num = (uint)(*(int*)((nint)pMsg + 8));
-		if (num == 27u || num == 13u)
+		int key = *(int*)((nint)pMsg + 8);
+		if (key == 27 || key == 13)
 		{
 			return 1;
 		}

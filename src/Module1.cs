@@ -120,9 +120,9 @@ internal partial class Module1
 		// TearDownDefaultDomain.
 		if (exitCallbackFlag != 0 && Interlocked.Exchange(ref exitCalledFlag, 1) == 0)
 		{
-			bool flag = Interlocked.Decrement(ref domainCount) == 0;
+			bool lastDomain = Interlocked.Decrement(ref domainCount) == 0;
 			_app_exit_callback();
-			if (flag)
+			if (lastDomain)
 			{
 				TearDownDefaultDomain();
 			}
@@ -137,9 +137,9 @@ internal partial class Module1
 		{
 			// This balances the increment made in Initialize. Only the call that reaches zero runs
 			// TearDownDefaultDomain.
-			bool flag = Interlocked.Decrement(ref domainCount) == 0;
+			bool lastDomain = Interlocked.Decrement(ref domainCount) == 0;
 			InvokeAppExitCallback();
-			if (flag)
+			if (lastDomain)
 			{
 				TearDownDefaultDomain();
 			}
@@ -158,27 +158,27 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void Initialize(LanguageSupport* p)
 	{
-		bool flag = false;
+		bool domainCounted = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
 			SetHandleSlotText((GCHandleSlot*)p, "The C++ module failed to load.\n");
 			RuntimeHelpers.PrepareConstrainedRegions();
 			// The increment sits in an empty try's finally so it cannot be cut short part way.
-			// Once it has run, flag tells the catch blocks that Cleanup must undo it.
+			// Once it has run, domainCounted tells the catch blocks that Cleanup must undo it.
 			try
 			{
 			}
 			finally
 			{
 				Interlocked.Increment(ref domainCount);
-				flag = true;
+				domainCounted = true;
 			}
 			InitializeModule(p);
 		}
 		catch (Exception innerException)
 		{
-			if (flag)
+			if (domainCounted)
 			{
 				Cleanup(p, innerException);
 			}
@@ -188,7 +188,7 @@ internal partial class Module1
 		}
 		catch
 		{
-			if (flag)
+			if (domainCounted)
 			{
 				Cleanup(p, null);
 			}
@@ -212,8 +212,7 @@ internal partial class Module1
 	{
 		// The slot keeps a GCHandle to null until SetHandleSlotText gives it a string. It must be
 		// freed with FreeHandleSlot.
-		IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
-		*(int*)p = (int)intPtr;
+		*(int*)p = (int)(IntPtr)GCHandle.Alloc(null);
 		return p;
 	}
 
@@ -242,8 +241,7 @@ internal partial class Module1
 	{
 		if (lockHandle != null)
 		{
-			IntPtr val = new IntPtr(lockHandle);
-			return GCHandle.FromIntPtr(val);
+			return GCHandle.FromIntPtr(new IntPtr(lockHandle));
 		}
 		return null;
 	}
@@ -320,9 +318,8 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_m()
 	{
-		bool flag = true;
 		int result = 0;
-		if (EnsureLock() == flag)
+		if (EnsureLock())
 		{
 			// 128 bytes give 32 slots of 4-byte function pointers, which matches the size of 32.
 			// Begin and end start equal, which marks an empty exit list.
@@ -338,8 +335,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_app_domain()
 	{
-		bool flag = true;
-		if (EnsureLock() == flag)
+		if (EnsureLock())
 		{
 			IntPtr ptr = Marshal.AllocHGlobal(128);
 			__onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(ptr.ToPointer());
@@ -525,29 +521,29 @@ internal partial class Module1
 	{
 		if (*(int*)((byte*)p + 8) == 0 && 0 == *(int*)((byte*)date + 8))
 		{
-			double num = *(double*)p;
-			double num2;
-			if (num >= 0.0)
+			double value = *(double*)p;
+			double comparable;
+			if (value >= 0.0)
 			{
-				num2 = num;
+				comparable = value;
 			}
 			else
 			{
-				double ceiling = Math.Ceiling(num);
-				num2 = ceiling - (num - ceiling);
+				double ceiling = Math.Ceiling(value);
+				comparable = ceiling - (value - ceiling);
 			}
-			double dt = *(double*)date;
-			double num3;
-			if (dt >= 0.0)
+			double otherValue = *(double*)date;
+			double otherComparable;
+			if (otherValue >= 0.0)
 			{
-				num3 = dt;
+				otherComparable = otherValue;
 			}
 			else
 			{
-				double ceiling2 = Math.Ceiling(dt);
-				num3 = ceiling2 - (dt - ceiling2);
+				double otherCeiling = Math.Ceiling(otherValue);
+				otherComparable = otherCeiling - (otherValue - otherCeiling);
 			}
-			return num2 > num3;
+			return comparable > otherComparable;
 		}
 		return false;
 	}
@@ -616,11 +612,11 @@ internal partial class Module1
 	internal unsafe static _variant_t* CopyVariant(_variant_t* p, tagVARIANT* varSrc)
 	{
 		VariantInit((tagVARIANT*)p);
-		int num = VariantCopy((tagVARIANT*)p, varSrc);
+		int hr = VariantCopy((tagVARIANT*)p, varSrc);
 		// A failed copy raises a COM error, and the destination is left initialized but empty.
-		if (num < 0)
+		if (hr < 0)
 		{
-			_com_issue_error(num);
+			_com_issue_error(hr);
 		}
 		return p;
 	}
@@ -633,51 +629,49 @@ internal partial class Module1
 		{
 			AfxThrowInvalidArgException();
 		}
-		uint num = (uint)nCount;
-		CBCGPGridRow** ptr = pElements;
-		uint num2;
-		CBCGPGridRow** ptr2;
+		uint remaining;
+		CBCGPGridRow** cursor;
 		// Bit 1 of the archive mode word marks loading, so a zero bit means storing.
 		if ((*(int*)((byte*)ar + 24) & 1) == 0)
 		{
-			num2 = (uint)nCount;
-			ptr2 = ptr;
-			if (num > 0)
+			remaining = (uint)nCount;
+			cursor = pElements;
+			if (remaining > 0)
 			{
 				do
 				{
 					// The chunk is capped at 536870911 elements so that the count times the pointer
 					// size still fits in a uint. With 600000000 elements the first pass moves
 					// 536870911 and the second moves 63129089.
-					uint num3 = ((num2 >= 536870911) ? 536870911u : num2);
-					WriteArchiveBytes(ar, ptr2, num3 * (uint)sizeof(CBCGPGridRow*));
-					num2 -= num3;
-					ptr2 += num3;
+					uint chunk = ((remaining >= 536870911) ? 536870911u : remaining);
+					WriteArchiveBytes(ar, cursor, chunk * (uint)sizeof(CBCGPGridRow*));
+					remaining -= chunk;
+					cursor += chunk;
 				}
-				while (num2 > 0);
+				while (remaining > 0);
 			}
 		}
 		else
 		{
-			num2 = (uint)nCount;
-			ptr2 = ptr;
-			if (num > 0)
+			remaining = (uint)nCount;
+			cursor = pElements;
+			if (remaining > 0)
 			{
 				do
 				{
-					uint num3 = ((num2 >= 536870911) ? 536870911u : num2);
-					uint num4 = num3 * (uint)sizeof(CBCGPGridRow*);
+					uint chunk = ((remaining >= 536870911) ? 536870911u : remaining);
+					uint chunkBytes = chunk * (uint)sizeof(CBCGPGridRow*);
 					// A short read means the archive ended early. This raises an archive exception
 					// with cause 3 instead of leaving the array partly filled.
-					if (ReadArchiveBytes(ar, ptr2, num4) != num4)
+					if (ReadArchiveBytes(ar, cursor, chunkBytes) != chunkBytes)
 					{
 						AfxThrowArchiveException(3, null);
 						return;
 					}
-					num2 -= num3;
-					ptr2 += num3;
+					remaining -= chunk;
+					cursor += chunk;
 				}
-				while (num2 > 0);
+				while (remaining > 0);
 			}
 		}
 	}
@@ -688,47 +682,45 @@ internal partial class Module1
 		{
 			AfxThrowInvalidArgException();
 		}
-		uint num = (uint)nCount;
-		int* ptr = pElements;
-		uint num2;
-		int* ptr2;
+		uint remaining;
+		int* cursor;
 		if ((*(int*)((byte*)ar + 24) & 1) == 0)
 		{
-			num2 = (uint)nCount;
-			ptr2 = ptr;
-			if (num > 0)
+			remaining = (uint)nCount;
+			cursor = pElements;
+			if (remaining > 0)
 			{
 				do
 				{
 					// The same per-chunk cap as the row-pointer overload, since int elements are
 					// no wider than a pointer.
-					uint num3 = ((num2 >= 536870911) ? 536870911u : num2);
-					WriteArchiveBytes(ar, ptr2, num3 * 4);
-					num2 -= num3;
-					ptr2 += num3;
+					uint chunk = ((remaining >= 536870911) ? 536870911u : remaining);
+					WriteArchiveBytes(ar, cursor, chunk * 4);
+					remaining -= chunk;
+					cursor += chunk;
 				}
-				while (num2 > 0);
+				while (remaining > 0);
 			}
 		}
 		else
 		{
-			num2 = (uint)nCount;
-			ptr2 = ptr;
-			if (num > 0)
+			remaining = (uint)nCount;
+			cursor = pElements;
+			if (remaining > 0)
 			{
 				do
 				{
-					uint num3 = ((num2 >= 536870911) ? 536870911u : num2);
-					uint num4 = num3 * 4;
-					if (ReadArchiveBytes(ar, ptr2, num4) != num4)
+					uint chunk = ((remaining >= 536870911) ? 536870911u : remaining);
+					uint chunkBytes = chunk * 4;
+					if (ReadArchiveBytes(ar, cursor, chunkBytes) != chunkBytes)
 					{
 						AfxThrowArchiveException(3, null);
 						return;
 					}
-					num2 -= num3;
-					ptr2 += num3;
+					remaining -= chunk;
+					cursor += chunk;
 				}
-				while (num2 > 0);
+				while (remaining > 0);
 			}
 		}
 	}
@@ -743,9 +735,9 @@ internal partial class Module1
 	{
 		// The caller's position moves on to the next node. The value sits 8 bytes into the node,
 		// after the link fields.
-		CStringList.CNode* ptr = *(CStringList.CNode**)rPosition;
-		*(CStringList.CNode**)rPosition = *(CStringList.CNode**)ptr;
-		return (CStringT*)((byte*)ptr + 8);
+		CStringList.CNode* node = *(CStringList.CNode**)rPosition;
+		*(CStringList.CNode**)rPosition = *(CStringList.CNode**)node;
+		return (CStringT*)((byte*)node + 8);
 	}
 
 	internal unsafe static __POSITION* GetHeadPosition(CStringList* p)
@@ -763,9 +755,9 @@ internal partial class Module1
 	{
 		// Each node's string is released first. The counts, head and tail are then cleared, and
 		// the block chain is freed last, because the nodes live inside those blocks.
-		for (CStringList.CNode* ptr = *(CStringList.CNode**)((byte*)p + 4); ptr != null; ptr = *(CStringList.CNode**)ptr)
+		for (CStringList.CNode* node = *(CStringList.CNode**)((byte*)p + 4); node != null; node = *(CStringList.CNode**)node)
 		{
-			ReleaseString((CStringT*)((byte*)ptr + 8));
+			ReleaseString((CStringT*)((byte*)node + 8));
 		}
 		*(int*)((byte*)p + 12) = 0;
 		*(int*)((byte*)p + 16) = 0;
@@ -883,7 +875,7 @@ internal partial class Module1
 
 	internal unsafe static void SelectAllMailBoxes(CDlgMailBoxSelection* p)
 	{
-		int num = 0;
+		int item = 0;
 		HWND__* hWnd = *(HWND__**)((byte*)p + 488);
 		// The item count is asked for again on every pass rather than kept. An empty list returns
 		// at once.
@@ -891,13 +883,13 @@ internal partial class Module1
 		{
 			return;
 		}
-		CDlgMailBoxSelection* ptr = (CDlgMailBoxSelection*)((byte*)p + 456);
+		CListCtrl* list = (CListCtrl*)((byte*)p + 456);
 		while (true)
 		{
-			SetCheck((CListCtrl*)ptr, num, 1);
-			num++;
+			SetCheck(list, item, 1);
+			item++;
 			hWnd = *(HWND__**)((byte*)p + 488);
-			if (num >= SendMessageW(hWnd, 4100u, 0u, 0))
+			if (item >= SendMessageW(hWnd, 4100u, 0u, 0))
 			{
 				break;
 			}
@@ -906,20 +898,20 @@ internal partial class Module1
 
 	internal unsafe static void DeselectAllMailBoxes(CDlgMailBoxSelection* p)
 	{
-		int num = 0;
+		int item = 0;
 		HWND__* hWnd = *(HWND__**)((byte*)p + 488);
 		// The same loop as SelectAllMailBoxes, but with the check cleared on every item.
 		if (0 >= SendMessageW(hWnd, 4100u, 0u, 0))
 		{
 			return;
 		}
-		CDlgMailBoxSelection* ptr = (CDlgMailBoxSelection*)((byte*)p + 456);
+		CListCtrl* list = (CListCtrl*)((byte*)p + 456);
 		while (true)
 		{
-			SetCheck((CListCtrl*)ptr, num, 0);
-			num++;
+			SetCheck(list, item, 0);
+			item++;
 			hWnd = *(HWND__**)((byte*)p + 488);
-			if (num >= SendMessageW(hWnd, 4100u, 0u, 0))
+			if (item >= SendMessageW(hWnd, 4100u, 0u, 0))
 			{
 				break;
 			}
