@@ -93,7 +93,7 @@ internal unsafe static class Host
 		byte* p = CreateWindow(size);
 		foreach (int id in template)
 		{
-			CreateWindow(40, (int)*(HWND__**)(p + 32), id);
+			CreateWindow(sizeof(CWnd), (int)*(HWND__**)(p + 32), id);
 		}
 		return p;
 	}
@@ -236,7 +236,7 @@ internal partial class Module1
 	internal unsafe static int VariantCopy(tagVARIANT* pvargDest, tagVARIANT* pvargSrc)
 	{
 		VariantClear(pvargDest);
-		Buffer.MemoryCopy(pvargSrc, pvargDest, 16, 16);
+		Buffer.MemoryCopy(pvargSrc, pvargDest, sizeof(tagVARIANT), sizeof(tagVARIANT));
 		if (*(short*)pvargSrc == 8)
 		{
 			*(char**)((byte*)pvargDest + 8) = SysAllocString(*(char**)((byte*)pvargSrc + 8));

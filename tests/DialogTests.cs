@@ -146,7 +146,7 @@ public unsafe class DialogTests
 	[Fact]
 	public void WindowHelpersAndPainting()
 	{
-		byte* window = Host.CreateWindow(40);
+		byte* window = Host.CreateWindow(sizeof(CWnd));
 		tagRECT rect = new tagRECT { left = 10, top = 20, right = 110, bottom = 70 };
 		Module1.MoveWindow((CWnd*)window, &rect, 1);
 		HostWindow moved = Host.Window(window);
